@@ -94,6 +94,7 @@ namespace BC_Set
                     Global.m_ModelNameList.Clear();
                     Global.m_NodeAddrList.Clear();
                     Global.m_ControllerStatus.Clear();
+                    Global.m_16BRegister.Clear();
                     ControllerTab.Items.Clear();
                     Global.m_ReadDataBufferList.Clear();
                     for (int xj = (int)Addr.StartAddrUpDown.Value; xj < (int)Addr.EndAddrUpDown.Value + 1; xj++)

@@ -9,7 +9,6 @@ using System.ComponentModel;
 using System.Threading;
 using System.Windows.Interop;
 using System.Windows.Documents;
-using Status_Monitor;
 using System.Data;
 
 namespace BC_Set
@@ -475,6 +474,13 @@ namespace BC_Set
             public byte m_Language = 0;
             public byte m_ConnectStartNode = 0;
             public byte m_ConnectEndNode = 0;
+        }
+
+        //資料列的編輯方式: 數值 (TextBox) 或清單 (ComboBox)
+        public enum ItemDataType
+        {
+            CheckData = 0,
+            ComboData = 1,
         }
 
         public class ControllerItem

@@ -99,7 +99,7 @@ namespace BC_Set
 					}
 					try
 					{
-						if (Global.m_MainWindow.ParamRuleCheck(Convert.ToInt32(PackData[0]), ControllerTab.SelectedIndex, Global.m_16BRegister[ControllerTab.SelectedIndex], m_SelectItem.ParamName, ucalc_val, m_SelectItem.DataType.ToString(), bIsWriteMode: true))
+						if (Global.m_MainWindow.ParamRuleCheck(Convert.ToInt32(PackData[0]), ControllerTab.SelectedIndex, Global.m_16BRegister[ControllerTab.SelectedIndex], m_SelectItem.ParamName, ucalc_val, m_SelectItem.DataType.ToString(), ResetSocket: true))
 						{
 							double maxb = 0.0;
 							double minb = 0.0;
@@ -112,7 +112,7 @@ namespace BC_Set
 							byte b2 = 0;
 							byte b3 = 0;
 							byte b5 = 0;
-							if (GetTCParam(Convert.ToInt32(PackData[0]), m_SelectItem.ParamName, ref rIdx, ref pIdx, ref maxb, ref minb, bUserParam: false, checknptw, bCheckOldprog: false, Global.m_16BRegister[ControllerTab.SelectedIndex], ControllerTab.SelectedIndex))
+							if (GetTCParam(Convert.ToInt32(PackData[0]), m_SelectItem.ParamName, ref rIdx, ref pIdx, ref maxb, ref minb, CheckVer: false, checknptw, Is_WriteData: false, Global.m_16BRegister[ControllerTab.SelectedIndex], ControllerTab.SelectedIndex))
 							{
 								if (Convert.ToInt32(PackData[0]) == 52 || Convert.ToInt32(PackData[0]) == 53)
 								{
@@ -189,7 +189,7 @@ namespace BC_Set
 								double num4;
 								if (Global.m_ModelNameList[ControllerTab.SelectedIndex] != "NC200" && m_SelectItem.ParamName != "LOCK" && m_SelectItem.ParamName != "PASS" && m_SelectItem.ParamName != "CODE")
 								{
-									if (!Global.m_MainWindow.Unlock(Convert.ToInt32(PackData[0]), bPack: true, m_SelectItem.ParamName, Global.m_ControllerStatus[ControllerTab.SelectedIndex], Global.m_16BRegister[ControllerTab.SelectedIndex], ControllerTab.SelectedIndex))
+									if (!Global.m_MainWindow.Unlock(Convert.ToInt32(PackData[0]), ResetSocket: true, m_SelectItem.ParamName, Global.m_ControllerStatus[ControllerTab.SelectedIndex], Global.m_16BRegister[ControllerTab.SelectedIndex], ControllerTab.SelectedIndex))
 									{
 										string[] arrResource = BC_Set.Properties.Resources.TheTargetDevice___.Split('^');
 										MessageBox.Show((ControllerTab.SelectedItem as TabItem).Header?.ToString() + arrResource[1], BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
@@ -221,7 +221,7 @@ namespace BC_Set
 										return;
 									}
 								}
-								num4 = GetControllerModel(Global.m_NodeAddrList[ControllerTab.SelectedIndex], bChangeConfig: true, ControllerTab.SelectedIndex, true);
+								num4 = GetControllerModel(Global.m_NodeAddrList[ControllerTab.SelectedIndex], ResetSocket: true, ControllerTab.SelectedIndex, true);
 								if (num4 < 0.0)
 								{
 									if (num4 == -1.0)
@@ -254,7 +254,7 @@ namespace BC_Set
 									Convert.ToInt32(PackData[0]) == 83 || Convert.ToInt32(PackData[0]) == 84 ||
 									Convert.ToInt32(PackData[0]) == 85)
 								{
-									if (GetTCParamVal(Convert.ToInt32(PackData[0]), "OFS1", out val, bGetToLocal: true, bCell: true, 0, ControllerTab.SelectedIndex))
+									if (GetTCParamVal(Convert.ToInt32(PackData[0]), "OFS1", ref val, ResetSocket: true, CheckVer: true, 0, ControllerTab.SelectedIndex))
 									{
 										Global.m_16BRegister[ControllerTab.SelectedIndex] = (int)val;
 									}
@@ -287,7 +287,7 @@ namespace BC_Set
 												result = ((m_SelectItem.DataValue.ToString() == "ON") ? 0.1 : 0.0);
 												break;
 										}
-										wb = Global.m_MainWindow.SetTCParamVal(result, Convert.ToInt32(PackData[0]), m_SelectItem.ParamName, bPack: true, Global.m_16BRegister[ControllerTab.SelectedIndex], ControllerTab.SelectedIndex, "");
+										wb = Global.m_MainWindow.SetTCParamVal(result, Convert.ToInt32(PackData[0]), m_SelectItem.ParamName, ResetSocket: true, Global.m_16BRegister[ControllerTab.SelectedIndex], ControllerTab.SelectedIndex, "");
 									}
 									else
 									{
@@ -336,7 +336,7 @@ namespace BC_Set
 											}
 											if (m_SelectItem.ParamName == "STEP")
 											{
-												ruleVal = Global.m_MainWindow.GetTCParamValStr(Convert.ToInt32(PackData[0]), "PROF", out bHex, bGetCurrent: true, Global.m_16BRegister[ControllerTab.SelectedIndex], ControllerTab.SelectedIndex);
+												ruleVal = Global.m_MainWindow.GetTCParamValStr(Convert.ToInt32(PackData[0]), "PROF", ref bHex, ResetSocket: true, Global.m_16BRegister[ControllerTab.SelectedIndex], ControllerTab.SelectedIndex);
 												if (Convert.ToDouble(ruleVal) == 0.0)
 												{
 													break;
@@ -393,7 +393,7 @@ namespace BC_Set
 												break;
 											}
 											ComboBox cb4 = cp.Content as ComboBox;
-											wb = Global.m_MainWindow.SetTCParamVal(ComboboxToVar(array2[3], i, m_SelectItem.ParamName, cb4), Convert.ToInt32(PackData[0]), m_SelectItem.ParamName, bPack: true, Global.m_16BRegister[ControllerTab.SelectedIndex], ControllerTab.SelectedIndex, "");
+											wb = Global.m_MainWindow.SetTCParamVal(ComboboxToVar(array2[3], i, m_SelectItem.ParamName, cb4), Convert.ToInt32(PackData[0]), m_SelectItem.ParamName, ResetSocket: true, Global.m_16BRegister[ControllerTab.SelectedIndex], ControllerTab.SelectedIndex, "");
 											if (Convert.ToInt32(PackData[0]) == 2 || Convert.ToInt32(PackData[0]) == 5 || Convert.ToInt32(PackData[0]) == 36)
 											{
 												SetTCParamVal(0.0, Convert.ToInt32(PackData[0]), "CMND", checknptw, Global.m_16BRegister[ControllerTab.SelectedIndex], ControllerTab.SelectedIndex, "");
@@ -409,7 +409,7 @@ namespace BC_Set
 										if (tb.Text.IndexOf(Global.m_DecimalSeparator) == -1)
 										{
 											result = Convert.ToDouble(tb.Text) * 60.0 / 100.0;
-											wb = Global.m_MainWindow.SetTCParamVal(result, Convert.ToInt32(PackData[0]), m_SelectItem.ParamName, bPack: true, Global.m_16BRegister[ControllerTab.SelectedIndex], ControllerTab.SelectedIndex, tb.Text);
+											wb = Global.m_MainWindow.SetTCParamVal(result, Convert.ToInt32(PackData[0]), m_SelectItem.ParamName, ResetSocket: true, Global.m_16BRegister[ControllerTab.SelectedIndex], ControllerTab.SelectedIndex, tb.Text);
 										}
 										else
 										{
@@ -423,12 +423,12 @@ namespace BC_Set
 											{
 												result = (Convert.ToDouble(text) * 60.0 + Convert.ToDouble(text2)) / 100.0;
 											}
-											wb = Global.m_MainWindow.SetTCParamVal(result, Convert.ToInt32(PackData[0]), m_SelectItem.ParamName, bPack: true, Global.m_16BRegister[ControllerTab.SelectedIndex], ControllerTab.SelectedIndex, tb.Text);
+											wb = Global.m_MainWindow.SetTCParamVal(result, Convert.ToInt32(PackData[0]), m_SelectItem.ParamName, ResetSocket: true, Global.m_16BRegister[ControllerTab.SelectedIndex], ControllerTab.SelectedIndex, tb.Text);
 										}
 									}
 									else
 									{
-										wb = Global.m_MainWindow.SetTCParamVal(Convert.ToDouble(tb.Text), Convert.ToInt32(PackData[0]), m_SelectItem.ParamName, bPack: true, Global.m_16BRegister[ControllerTab.SelectedIndex], ControllerTab.SelectedIndex, tb.Text);
+										wb = Global.m_MainWindow.SetTCParamVal(Convert.ToDouble(tb.Text), Convert.ToInt32(PackData[0]), m_SelectItem.ParamName, ResetSocket: true, Global.m_16BRegister[ControllerTab.SelectedIndex], ControllerTab.SelectedIndex, tb.Text);
 									}
 									if (Convert.ToInt32(PackData[0]) == 2 || Convert.ToInt32(PackData[0]) == 5 || Convert.ToInt32(PackData[0]) == 36)
 									{
