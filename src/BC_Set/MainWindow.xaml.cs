@@ -647,6 +647,7 @@ namespace BC_Set
                 Global.m_IsUpdateData = true;
                 dg8.CommitEdit(DataGridEditingUnit.Cell, true);
             }
+            Global.m_IsUpdateData = false;
         }
         #endregion
         #region 寫入Address
@@ -664,9 +665,11 @@ namespace BC_Set
                     if (!PasteFunction("Multi-Write"))
                     {
                         Global.m_CopySource = -1;
+                        ButtonPaste.IsEnabled = false;
                         return;
                     }
                     Global.m_CopySource = -1;
+                    ButtonPaste.IsEnabled = false;
                     if (Global.m_MultiWriteNodeList.Count == 0)
                     {
                         return;

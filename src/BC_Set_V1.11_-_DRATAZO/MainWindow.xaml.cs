@@ -569,6 +569,7 @@ namespace BC_Set
             }
             else
             {
+                if (ImageVer < 0) return ImageVer;
                 return -2;
             }
 
