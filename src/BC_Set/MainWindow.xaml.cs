@@ -680,10 +680,12 @@ namespace BC_Set
                     }
                     Global.m_MessageWindow.Show();
                     Global.m_MessageWindow.MessageContent.Dispatcher.Invoke(new Action<DependencyProperty, Object>(Global.m_MessageWindow.MessageContent.SetValue), DispatcherPriority.Background, TextBlock.TextProperty, Properties.Resources.PleaseWaitAMoment);
+                    bool Flag = true;
                     for (int i=0;i< Global.m_MultiWriteNodeList.Count;i++)
                     {
                         if(!WriteControllerParam(Global.m_MultiWriteNodeList[i]))
                         {
+                            Flag = false;
                             string[] Str = Properties.Resources.WriteParameterFail.Split('^');
                             TabItem tabItem = ControllerTab.Items[Global.m_MultiWriteNodeList[i]] as TabItem;
                             MessageBox.Show(Str[0] + "\'" + tabItem.Header?.ToString() + "\'" + Str[1], Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Error);
@@ -691,7 +693,8 @@ namespace BC_Set
                     }
                     Global.m_MessageWindow.Close();
                     Global.m_MessageWindow = null;
-                    MessageBox.Show(Properties.Resources.WriteSuccessfully, Properties.Resources.Information, MessageBoxButton.OK, MessageBoxImage.Information);
+                    if (Flag)
+                        MessageBox.Show(Properties.Resources.WriteSuccessfully, Properties.Resources.Information, MessageBoxButton.OK, MessageBoxImage.Information);
                 }
             }
             catch (Exception ex)

@@ -637,7 +637,7 @@ namespace BC_Set
 
             public static List<string> GetKeys(string iniFile, String Section, String KeyType)
             {
-                Byte[] buffer = new Byte[32767];
+                Byte[] buffer = new Byte[32767 * 2]; // nSize counts UTF-16 characters
                 GetPrivateProfileSection(Section, buffer, 32767, iniFile);
 
                 String[] aKeys = System.Text.Encoding.Unicode.GetString(buffer).Trim('\0').Split('\0');

@@ -129,7 +129,7 @@ namespace BC_Set
                     }
                 }
             }
-            else if ((GetModelType == 53) && ((Param == "IN1LO") || (Param == "IN1HI") || (Param == "IN2LO") || (Param == "IN2HI") || (Param == "ANL1") || (Param == "ANH1") || (Param == "ANL2") || (Param == "ANH2") || (Param == "ANL3") || (Param == "ANH3")))
+            else if ((GetModelType == 53) && float.TryParse(Value, out _) && ((Param == "IN1LO") || (Param == "IN1HI") || (Param == "IN2LO") || (Param == "IN2HI") || (Param == "ANL1") || (Param == "ANH1") || (Param == "ANL2") || (Param == "ANH2") || (Param == "ANL3") || (Param == "ANH3")))
             {
                 if (Param == "IN1LO")
                 {
@@ -306,7 +306,7 @@ namespace BC_Set
                     {
                         ExceptionMessage = Param + ":" + global::BC_Set.Properties.Resources.TheInputFormatError___;
                     }
-                    if (Convert.ToDouble(Para) > 59)
+                    else if (Convert.ToDouble(Para) > 59)
                     {
                         ReasonableRange = ParamVal.Substring(0, ParamVal.IndexOf(Global.m_DecimalSeparator)) + ":59";
                         Para = global::BC_Set.Properties.Resources.Hour + ":" + global::BC_Set.Properties.Resources.Minute;

@@ -53,6 +53,7 @@ namespace BC_Set
                         }
                         else
                             m_ModbusValue = BitConverter.ToInt16(new byte[] { DataPtr[Index + 1], DataPtr[Index] }, 0);
+                        RegistWord = MakeWord(DataPtr[Index + 1], DataPtr[Index]);
                     }
                     else if (GetModelType == 67)
                     {

@@ -55,7 +55,8 @@ namespace BC_Set
             {
                 if (NegSign == "-")
                 {
-                    InpValC = (InpVal * 9 / 5) - 32;
+                    InpValC = 32 - (InpVal * 9 / 5);
+                    NegSign = "";
                 }
                 else
                 {
@@ -1081,7 +1082,7 @@ namespace BC_Set
                                     && l_Keys[i] == "DSP1")
                                 {
                                     Global.m_ParameterContentList[(i - 4)] = "1";
-                                    l_sTempCellContent = Global.IniFileControl.ContentReader(Global.m_ModelNameList[NodeIdx], l_Keys[i], "", System.Environment.CurrentDirectory + "\\ControllerTable.ini");
+                                    l_sTempCellContent = Global.IniFileControl.ContentReader(l_SectionName, l_Keys[i], "", System.Environment.CurrentDirectory + "\\ControllerTable.ini");
                                     l_CellContent = l_sTempCellContent.Split(';');
                                     //Force TestBuffer to 1.
                                     Global.m_ReadDataBufferList[NodeIdx][Convert.ToInt32 (l_CellContent[0]) * 2 + 1] = 1;
@@ -1089,7 +1090,7 @@ namespace BC_Set
                                 else
                                 {
                                     Global.m_ParameterContentList[(i - 4)] = "0";
-                                    l_sTempCellContent = Global.IniFileControl.ContentReader(Global.m_ModelNameList[NodeIdx], l_Keys[i], "", System.Environment.CurrentDirectory + "\\ControllerTable.ini");
+                                    l_sTempCellContent = Global.IniFileControl.ContentReader(l_SectionName, l_Keys[i], "", System.Environment.CurrentDirectory + "\\ControllerTable.ini");
                                     l_CellContent = l_sTempCellContent.Split(';');
                                     //Force TestBuffer to 0.
                                     Global.m_ReadDataBufferList[NodeIdx][Convert.ToInt32(l_CellContent[0]) * 2 + 1] = 0;

@@ -249,7 +249,7 @@ namespace BC_Set
 
                         if (StringarrayADDR[5].IndexOf("R") == -1 && StringarrayADDR[5].IndexOf("X") == -1)
                         {
-                            if (Global.m_MainWindow.Unlock(Convert.ToInt32(AddrArray[0]), true, str[i], Global.m_ControllerStatus[ControllerTab.SelectedIndex], Global.m_16BRegister[ControllerTab.SelectedIndex], ControllerTab.SelectedIndex))
+                            if (Global.m_MainWindow.Unlock(Convert.ToInt32(AddrArray[0]), true, str[i], Global.m_ControllerStatus[NodeIdx], Global.m_16BRegister[NodeIdx], NodeIdx))
                             {
                                 string ValueStr = GetTCParamValStr(Convert.ToInt32(AddrArray[0]), str[i], ref ResultFlag, true, Global.m_16BRegister[NodeIdx], NodeIdx);
 
@@ -318,6 +318,7 @@ namespace BC_Set
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message, Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
+                return false;
             }
 
             return true;
