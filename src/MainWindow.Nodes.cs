@@ -75,21 +75,21 @@ namespace BC_Set
 
         private bool DoRescan()
         {
-            int xi = 0;
+            int NodeIdx = 0;
             int SelectedTab = -1;
-            bool C0EueTemplate = false;
-            Rescan Addr = new Rescan();
-            Addr.StartAddrUpDown.Value = Global.m_NodeAddrStart;
-            Addr.EndAddrUpDown.Value = Global.m_NodeAddrEnd;
-            if (Addr.ShowDialog() == true)
+            bool UpdateTab = false;
+            Rescan RescanDialog = new Rescan();
+            RescanDialog.StartAddrUpDown.Value = Global.m_NodeAddrStart;
+            RescanDialog.EndAddrUpDown.Value = Global.m_NodeAddrEnd;
+            if (RescanDialog.ShowDialog() == true)
             {
-                MessageWindow mx = new MessageWindow();
-                mx.Show();
-                mx.MessageContent.Dispatcher.Invoke(new Action<DependencyProperty, object>(mx.MessageContent.SetValue), System.Windows.Threading.DispatcherPriority.Background, ContentControl.ContentProperty, BC_Set.Properties.Resources.PleaseWaitAMoment);
+                MessageWindow MsgWindow = new MessageWindow();
+                MsgWindow.Show();
+                MsgWindow.MessageContent.Dispatcher.Invoke(new Action<DependencyProperty, object>(MsgWindow.MessageContent.SetValue), System.Windows.Threading.DispatcherPriority.Background, ContentControl.ContentProperty, BC_Set.Properties.Resources.PleaseWaitAMoment);
                 try
                 {
-                    Global.m_NodeAddrStart = Addr.StartAddrUpDown.Value;
-                    Global.m_NodeAddrEnd = Addr.EndAddrUpDown.Value;
+                    Global.m_NodeAddrStart = RescanDialog.StartAddrUpDown.Value;
+                    Global.m_NodeAddrEnd = RescanDialog.EndAddrUpDown.Value;
                     Global.m_ProgCodeList.Clear();
                     Global.m_ModelNameList.Clear();
                     Global.m_NodeAddrList.Clear();
@@ -97,18 +97,18 @@ namespace BC_Set
                     Global.m_16BRegister.Clear();
                     ControllerTab.Items.Clear();
                     Global.m_ReadDataBufferList.Clear();
-                    for (int xj = (int)Addr.StartAddrUpDown.Value; xj < (int)Addr.EndAddrUpDown.Value + 1; xj++)
+                    for (int NodeAddr = (int)RescanDialog.StartAddrUpDown.Value; NodeAddr < (int)RescanDialog.EndAddrUpDown.Value + 1; NodeAddr++)
                     {
-                        mx.MessageContent.Dispatcher.Invoke(new Action<DependencyProperty, object>(mx.MessageContent.SetValue), System.Windows.Threading.DispatcherPriority.Background, ContentControl.ContentProperty, BC_Set.Properties.Resources.PleaseWaitAMoment + '\n' + BC_Set.Properties.Resources.Rescan + "...  " + (xi + 1).ToString() + '/' + (Addr.EndAddrUpDown.Value - Addr.StartAddrUpDown.Value + 1).ToString());
-                        CreateControllerNode(xj, xi++);
+                        MsgWindow.MessageContent.Dispatcher.Invoke(new Action<DependencyProperty, object>(MsgWindow.MessageContent.SetValue), System.Windows.Threading.DispatcherPriority.Background, ContentControl.ContentProperty, BC_Set.Properties.Resources.PleaseWaitAMoment + '\n' + BC_Set.Properties.Resources.Rescan + "...  " + (NodeIdx + 1).ToString() + '/' + (RescanDialog.EndAddrUpDown.Value - RescanDialog.StartAddrUpDown.Value + 1).ToString());
+                        CreateControllerNode(NodeAddr, NodeIdx++);
                     }
                     Global.m_TabItemList.Clear();
                     for (int i = 0; i < Global.m_ModelNameList.Count; i++)
                     {
-                        mx.MessageContent.Dispatcher.Invoke(new Action<DependencyProperty, object>(mx.MessageContent.SetValue), System.Windows.Threading.DispatcherPriority.Background, ContentControl.ContentProperty, BC_Set.Properties.Resources.PleaseWaitAMoment + '\n' + BC_Set.Properties.Resources.ReadData + "...  " + (i + 1).ToString() + '/' + Global.m_ModelNameList.Count.ToString());
+                        MsgWindow.MessageContent.Dispatcher.Invoke(new Action<DependencyProperty, object>(MsgWindow.MessageContent.SetValue), System.Windows.Threading.DispatcherPriority.Background, ContentControl.ContentProperty, BC_Set.Properties.Resources.PleaseWaitAMoment + '\n' + BC_Set.Properties.Resources.ReadData + "...  " + (i + 1).ToString() + '/' + Global.m_ModelNameList.Count.ToString());
                         DoEvents();
                         CreateControllerTab(i);
-                        ReadControllerParameter(i, false, true, false, ref C0EueTemplate, SelectedTab);
+                        ReadControllerParameter(i, false, true, false, ref UpdateTab, SelectedTab);
                     }
                     if (Global.m_ModelNameList.Count > 0)
                     {
@@ -123,7 +123,7 @@ namespace BC_Set
                             ControllerTab.SelectedIndex = 0;
                         }
                     }
-                    mx.Close();
+                    MsgWindow.Close();
                     if (Global.m_ModelNameList.Count > 0)
                     {
                         SaveFile.IsEnabled = true;
@@ -156,7 +156,7 @@ namespace BC_Set
                 catch (Exception)
                 {
                     IsEnabled = true;
-                    mx.Close();
+                    MsgWindow.Close();
                     MessageBox.Show(BC_Set.Properties.Resources.TheCommunicationContent___, BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Error);
                 }
             }
@@ -221,9 +221,9 @@ namespace BC_Set
 
         public double GetControllerModel(int NodeAddr, bool ResetSocket, int NodeIdx, bool CheckVer)
         {
-            int iLen = 999;
-            int i = 0;
-            double c0rReg = 0.0;
+            int ProgModelType = 999;
+            int FirmwareVer = 0;
+            double Prog2Val = 0.0;
             double ImageVer = 0;
             string sModel = "";
             string SupportVer = "";
@@ -233,9 +233,9 @@ namespace BC_Set
             {
                 if (Global.m_ModelNameList[NodeIdx] == "RSC" || Global.m_ModelNameList[NodeIdx] == "RSC_DRATAZO")
                 {
-                    if (!GetTCParamVal(iLen, "PROG3", ref ImageVer, ResetSocket, true, 0, NodeIdx))
+                    if (!GetTCParamVal(ProgModelType, "PROG3", ref ImageVer, ResetSocket, true, 0, NodeIdx))
                     {
-                        if (!GetTCParamVal(iLen, "PROG1", ref ImageVer, ResetSocket, true, 0, NodeIdx))
+                        if (!GetTCParamVal(ProgModelType, "PROG1", ref ImageVer, ResetSocket, true, 0, NodeIdx))
                         {
                             ImageVer = -1.0;
                         }
@@ -244,7 +244,7 @@ namespace BC_Set
                     {
                         if ((int)ImageVer != 24 || ImageVer > 24.7)
                         {
-                            if (!GetTCParamVal(iLen, "PROG1", ref ImageVer, ResetSocket, true, 0, NodeIdx))
+                            if (!GetTCParamVal(ProgModelType, "PROG1", ref ImageVer, ResetSocket, true, 0, NodeIdx))
                             {
                                 ImageVer = -1.0;
                             }
@@ -278,21 +278,21 @@ namespace BC_Set
                             case 85:
                                 break;
                             default:
-                                if (!GetTCParamVal(iLen, "PROG2", ref c0rReg, ResetSocket, true, 0, NodeIdx))
+                                if (!GetTCParamVal(ProgModelType, "PROG2", ref Prog2Val, ResetSocket, true, 0, NodeIdx))
                                 {
                                     ImageVer = -1.0;
                                     break;
                                 }
-                                if ((int)c0rReg == 0 || (int)c0rReg == 1 || (int)c0rReg == 2 || (int)c0rReg == 3
-                                    || (int)c0rReg == 4 || (int)c0rReg == 5 || (int)c0rReg == 26 || (int)c0rReg == 35
-                                    || (int)c0rReg == 36 || (int)c0rReg == 37 || (int)c0rReg == 38 || (int)c0rReg == 45
-                                    || (int)c0rReg == 52 || (int)c0rReg == 53 || (int)c0rReg == 64)
+                                if ((int)Prog2Val == 0 || (int)Prog2Val == 1 || (int)Prog2Val == 2 || (int)Prog2Val == 3
+                                    || (int)Prog2Val == 4 || (int)Prog2Val == 5 || (int)Prog2Val == 26 || (int)Prog2Val == 35
+                                    || (int)Prog2Val == 36 || (int)Prog2Val == 37 || (int)Prog2Val == 38 || (int)Prog2Val == 45
+                                    || (int)Prog2Val == 52 || (int)Prog2Val == 53 || (int)Prog2Val == 64)
                                 {
-                                    ImageVer = c0rReg;
+                                    ImageVer = Prog2Val;
                                 }
                                 else
                                 {
-                                    if ((int)c0rReg == 25)
+                                    if ((int)Prog2Val == 25)
                                     {
                                         ImageVer = 10.02;
                                     }
@@ -307,9 +307,9 @@ namespace BC_Set
                 }
                 else
                 {
-                    if (!GetTCParamVal(iLen, "PROG3", ref ImageVer, ResetSocket, true, 0, NodeIdx))
+                    if (!GetTCParamVal(ProgModelType, "PROG3", ref ImageVer, ResetSocket, true, 0, NodeIdx))
                     {
-                        if (!GetTCParamVal(iLen, "PROG1", ref ImageVer, ResetSocket, true, 0, NodeIdx))
+                        if (!GetTCParamVal(ProgModelType, "PROG1", ref ImageVer, ResetSocket, true, 0, NodeIdx))
                         {
                             ImageVer = -1.0;
                         }
@@ -318,13 +318,13 @@ namespace BC_Set
                     {
                         if ((int)ImageVer != 24 || ImageVer > 24.7)
                         {
-                            if (!GetTCParamVal(iLen, "PROG1", ref ImageVer, ResetSocket, true, 0, NodeIdx))
+                            if (!GetTCParamVal(ProgModelType, "PROG1", ref ImageVer, ResetSocket, true, 0, NodeIdx))
                             {
                                 ImageVer = -1.0;
                             }
                             if ((int)ImageVer == 0)
                             {
-                                if (!GetTCParamVal(iLen, "PROG5", ref ImageVer, ResetSocket, true, 0, NodeIdx))
+                                if (!GetTCParamVal(ProgModelType, "PROG5", ref ImageVer, ResetSocket, true, 0, NodeIdx))
                                 {
                                     ImageVer = -1.0;
                                 }
@@ -359,21 +359,21 @@ namespace BC_Set
                             case 85:
                                 break;
                             default:
-                                if (!GetTCParamVal(iLen, "PROG2", ref c0rReg, ResetSocket, true, 0, NodeIdx))
+                                if (!GetTCParamVal(ProgModelType, "PROG2", ref Prog2Val, ResetSocket, true, 0, NodeIdx))
                                 {
                                     ImageVer = -1.0;
                                 }
                                 else
                                 {
-                                    if ((int)c0rReg == 0 || (int)c0rReg == 1 || (int)c0rReg == 2 || (int)c0rReg == 3 || (int)c0rReg == 4
-                                        || (int)c0rReg == 5 || (int)c0rReg == 26 || (int)c0rReg == 35 || (int)c0rReg == 36 || (int)c0rReg == 37 
-                                        || (int)c0rReg == 38 || (int)c0rReg == 45 || (int)c0rReg == 52 || (int)c0rReg == 53 || (int)c0rReg == 64)
+                                    if ((int)Prog2Val == 0 || (int)Prog2Val == 1 || (int)Prog2Val == 2 || (int)Prog2Val == 3 || (int)Prog2Val == 4
+                                        || (int)Prog2Val == 5 || (int)Prog2Val == 26 || (int)Prog2Val == 35 || (int)Prog2Val == 36 || (int)Prog2Val == 37 
+                                        || (int)Prog2Val == 38 || (int)Prog2Val == 45 || (int)Prog2Val == 52 || (int)Prog2Val == 53 || (int)Prog2Val == 64)
                                     {
-                                        ImageVer = c0rReg;
+                                        ImageVer = Prog2Val;
                                     }
                                     else
                                     {
-                                        if ((int)c0rReg == 25)
+                                        if ((int)Prog2Val == 25)
                                         {
                                             ImageVer = 10.02;
                                         }
@@ -390,9 +390,9 @@ namespace BC_Set
             }
             else
             {
-                if (!GetTCParamVal(iLen, "PROG3", ref ImageVer, ResetSocket, true, 0, NodeIdx))
+                if (!GetTCParamVal(ProgModelType, "PROG3", ref ImageVer, ResetSocket, true, 0, NodeIdx))
                 {
-                    if (!GetTCParamVal(iLen, "PROG1", ref ImageVer, ResetSocket, true, 0, NodeIdx))
+                    if (!GetTCParamVal(ProgModelType, "PROG1", ref ImageVer, ResetSocket, true, 0, NodeIdx))
                     {
                         ImageVer = -1.0;
                     }
@@ -401,13 +401,13 @@ namespace BC_Set
                 {
                     if ((int)ImageVer != 24 || ImageVer > 24.7)
                     {
-                        if (!GetTCParamVal(iLen, "PROG1", ref ImageVer, ResetSocket, true, 0, NodeIdx))
+                        if (!GetTCParamVal(ProgModelType, "PROG1", ref ImageVer, ResetSocket, true, 0, NodeIdx))
                         {
                             ImageVer = -1.0;
                         }
                         if ((int)ImageVer == 0)
                         {
-                            if (!GetTCParamVal(iLen, "PROG5", ref ImageVer, ResetSocket, true, 0, NodeIdx))
+                            if (!GetTCParamVal(ProgModelType, "PROG5", ref ImageVer, ResetSocket, true, 0, NodeIdx))
                             {
                                 ImageVer = -1.0;
                             }
@@ -443,21 +443,21 @@ namespace BC_Set
                         case 85:
                             break;
                         default:
-                            if (!GetTCParamVal(iLen, "PROG2", ref c0rReg, ResetSocket, true, 0, NodeIdx))
+                            if (!GetTCParamVal(ProgModelType, "PROG2", ref Prog2Val, ResetSocket, true, 0, NodeIdx))
                             {
                                 ImageVer = -1.0;
                             }
                             else
                             {
-                                if ((int)c0rReg == 0 || (int)c0rReg == 1 || (int)c0rReg == 2 || (int)c0rReg == 3 || (int)c0rReg == 4
-                                    || (int)c0rReg == 5 || (int)c0rReg == 26 || (int)c0rReg == 35 || (int)c0rReg == 36 || (int)c0rReg == 37
-                                    || (int)c0rReg == 38 || (int)c0rReg == 45 || (int)c0rReg == 52 || (int)c0rReg == 53 || (int)c0rReg == 64)
+                                if ((int)Prog2Val == 0 || (int)Prog2Val == 1 || (int)Prog2Val == 2 || (int)Prog2Val == 3 || (int)Prog2Val == 4
+                                    || (int)Prog2Val == 5 || (int)Prog2Val == 26 || (int)Prog2Val == 35 || (int)Prog2Val == 36 || (int)Prog2Val == 37
+                                    || (int)Prog2Val == 38 || (int)Prog2Val == 45 || (int)Prog2Val == 52 || (int)Prog2Val == 53 || (int)Prog2Val == 64)
                                 {
-                                    ImageVer = c0rReg;
+                                    ImageVer = Prog2Val;
                                 }
                                 else
                                 {
-                                    if((int)c0rReg == 25)
+                                    if((int)Prog2Val == 25)
                                     {
                                         ImageVer = 10.02;
                                     }
@@ -513,21 +513,21 @@ namespace BC_Set
                     case 85:
                         break;
                     default:
-                        if (!GetTCParamVal(iLen, "PROG2", ref c0rReg, ResetSocket, true, 0, NodeIdx))
+                        if (!GetTCParamVal(ProgModelType, "PROG2", ref Prog2Val, ResetSocket, true, 0, NodeIdx))
                         {
                             ImageVer = -1.0;
                         }
                         else
                         {
-                            if ((int)c0rReg == 0 || (int)c0rReg == 1 || (int)c0rReg == 2 || (int)c0rReg == 3 || (int)c0rReg == 4
-                                || (int)c0rReg == 5 || (int)c0rReg == 26 || (int)c0rReg == 35 || (int)c0rReg == 36 || (int)c0rReg == 37
-                                || (int)c0rReg == 38 || (int)c0rReg == 45 || (int)c0rReg == 52 || (int)c0rReg == 53 || (int)c0rReg == 64)
+                            if ((int)Prog2Val == 0 || (int)Prog2Val == 1 || (int)Prog2Val == 2 || (int)Prog2Val == 3 || (int)Prog2Val == 4
+                                || (int)Prog2Val == 5 || (int)Prog2Val == 26 || (int)Prog2Val == 35 || (int)Prog2Val == 36 || (int)Prog2Val == 37
+                                || (int)Prog2Val == 38 || (int)Prog2Val == 45 || (int)Prog2Val == 52 || (int)Prog2Val == 53 || (int)Prog2Val == 64)
                             {
-                                ImageVer = c0rReg;
+                                ImageVer = Prog2Val;
                             }
                             else
                             {
-                                if ((int)c0rReg == 25)
+                                if ((int)Prog2Val == 25)
                                 {
                                     ImageVer = 10.02;
                                 }
@@ -550,10 +550,10 @@ namespace BC_Set
                 if (SupportVer.Equals("")) return -1.0;
                 if (sArr[1].Length == 1)
                 {
-                    i = Convert.ToInt32(sArr[1]) * 10;
+                    FirmwareVer = Convert.ToInt32(sArr[1]) * 10;
                 }
-                else i = Convert.ToInt32(sArr[1]);
-                if (i < Convert.ToInt32(SupportVer)) // determine if the image version of TC less than the supported version
+                else FirmwareVer = Convert.ToInt32(sArr[1]);
+                if (FirmwareVer < Convert.ToInt32(SupportVer)) // determine if the image version of TC less than the supported version
                 {
                     string[] StrMsg = BC_Set.Properties.Resources.PleaseUpdate___.Split('^');
                     if (sModel == "4100") sModel = "4100/B41";
@@ -711,28 +711,26 @@ namespace BC_Set
 
         public bool GetTCParamVal(int GetModelType, string Param, ref double ActVal, bool ResetSocket, bool CheckVer, int ModbusRegister, int NodeIdx)
         {
-            int Addr = 0, Length = 0;
+            int Addr = 0, Dec = 0;
             double Factor = 0, Bias = 0;
-            double DecimalVal;
             ActVal = 0;
-            bool temp = false;
+            bool Success = false;
 
-            if (!GetTCParam(GetModelType, Param, ref Addr, ref Length, ref Factor, ref Bias, CheckVer, ResetSocket, false, ModbusRegister, NodeIdx)) return temp;
+            if (!GetTCParam(GetModelType, Param, ref Addr, ref Dec, ref Factor, ref Bias, CheckVer, ResetSocket, false, ModbusRegister, NodeIdx)) return Success;
             if (Global.m_UseLocalParameter)
             {
-                temp = true;
+                Success = true;
                 switch (GetModelType)
                 {
                     case 37:
                     case 38:
                     case 125:
-                        DecimalVal = GetRegistValue(GetModelType, Global.m_ReadDataBufferList[NodeIdx], Factor, Bias, Addr * 2, false, true, ModbusRegister);
+                        ActVal = GetRegistValue(GetModelType, Global.m_ReadDataBufferList[NodeIdx], Factor, Bias, Addr * 2, false, true, ModbusRegister);
                         break;
                     default:
-                        DecimalVal = GetRegistValue(GetModelType, Global.m_ReadDataBufferList[NodeIdx], Factor, Bias, Addr * 2, false, false, ModbusRegister);
+                        ActVal = GetRegistValue(GetModelType, Global.m_ReadDataBufferList[NodeIdx], Factor, Bias, Addr * 2, false, false, ModbusRegister);
                         break;
                 }
-                ActVal = DecimalVal;
             }
             else
             {
@@ -740,22 +738,21 @@ namespace BC_Set
                 Array.Clear(Buffer, 0, Buffer.Length);
                 if (Global.m_ModbusClient.ReadModbus(3, Addr, 1, ref Buffer))
                 {
-                    temp = true;
+                    Success = true;
                     switch (GetModelType)                        
                     {
                         case 37:
                         case 38:
                         case 125: 
-                            DecimalVal = GetRegistValue(GetModelType, Buffer, Factor, Bias, 0, false, true, ModbusRegister);
+                            ActVal = GetRegistValue(GetModelType, Buffer, Factor, Bias, 0, false, true, ModbusRegister);
                             break;
                         default:
-                            DecimalVal = GetRegistValue(GetModelType, Buffer, Factor, Bias, 0, false, false, ModbusRegister);
+                            ActVal = GetRegistValue(GetModelType, Buffer, Factor, Bias, 0, false, false, ModbusRegister);
                             break;
                     }
-                    ActVal = DecimalVal;
                 }
             }
-            return temp;
+            return Success;
         }
     }
 }

@@ -23,7 +23,6 @@ namespace BC_Set
             UInt32 RegistWord = 0;
             Int16 RegistShort = 0;
             short Value = 0;
-            _ = new byte[10];
             short m_ModbusValue = 0;
             int m_ModbusValueInt = 0;
             ushort ushortValue = 0;
@@ -151,8 +150,8 @@ namespace BC_Set
                             {
                                 if (RegistWord >= 100)
                                 {
-                                    int ham_trn = (int)RegistWord / 100;
-                                    RegistValue1 = ham_trn + (RegistWord - (100 * ham_trn)) * m_Reso;
+                                    int WholePart = (int)RegistWord / 100;
+                                    RegistValue1 = WholePart + (RegistWord - (100 * WholePart)) * m_Reso;
                                 }
                                 else
                                     RegistValue1 = RegistWord * m_Reso;
@@ -234,7 +233,7 @@ namespace BC_Set
         {
             string m_Class = "";
             string m_Spec;
-            string MModel;
+            string ScaleType;
             m_Class = GetControllerTable("Model", GetModelType.ToString());
             if (GetModelType == 24)
             {
@@ -278,26 +277,26 @@ namespace BC_Set
                 else
                     RegAddr = Convert.ToInt32(strReg[0]) + Global.m_NoOfNC200;
             }
-            MModel = strArray[1];
+            ScaleType = strArray[1];
             if (!GetParamDec(GetModelType, Param, ref Dec, ModbusRegister,NodeIdx))
             {
                 return false;
             }
 
-            if (MModel == "+-")
+            if (ScaleType == "+-")
             {
-                EngHi = Global.AI_RngHi[(int)Dec];
-                EngLo = Global.AI_RngLo[(int)Dec];
+                EngHi = Global.AI_RngHi[Dec];
+                EngLo = Global.AI_RngLo[Dec];
             }
-            else if (MModel == "-+")
+            else if (ScaleType == "-+")
             {
-                EngHi = Global.Math_RngLo[(int)Dec];
-                EngLo = Global.Math_RngHi[(int)Dec];
+                EngHi = Global.Math_RngLo[Dec];
+                EngLo = Global.Math_RngHi[Dec];
             }
             else
             {
-                EngHi = Global.Unsign_Scl_Hi[(int)Dec];
-                EngLo = (double)0;
+                EngHi = Global.Unsign_Scl_Hi[Dec];
+                EngLo = 0;
             }
             
             return true;
@@ -340,8 +339,8 @@ namespace BC_Set
             int m_INPT;
             int m_DP;
             int m_Cnt;
-            int m_LNet;
-            int m_s = 0;
+            int m_DPRule;
+            int m_MDP = 0;
             double m_Value = 0;
             double m_Value2 = 0;
 
@@ -380,7 +379,7 @@ namespace BC_Set
                 while (true)
                 {
                     m_Spec = GetControllerTable(m_Spec_Table, m_Ind.ToString());
-                    if (!(m_Spec != ""))
+                    if (m_Spec == "")
                     {
                         break;
                     }
@@ -657,12 +656,12 @@ namespace BC_Set
                 if (strArray[2].IndexOf("#") != -1)
                 {
                     m_Cnt = strArray[2].Length;
-                    m_LNet = Convert.ToInt32(strArray[2].Substring(1, m_Cnt - 1));
-                    if (!Get93DDP(GetModelType, m_LNet, ref m_s, ModbusRegister, NodeIdx))
+                    m_DPRule = Convert.ToInt32(strArray[2].Substring(1, m_Cnt - 1));
+                    if (!Get93DDP(GetModelType, m_DPRule, ref m_MDP, ModbusRegister, NodeIdx))
                     {
                         return false;
                     }
-                    Dec = m_s;
+                    Dec = m_MDP;
                 }
                 else
                     Dec = Convert.ToInt32(strArray[2]);
@@ -672,7 +671,7 @@ namespace BC_Set
 
         private bool Get93DDP(int GetModelType,int DP,ref int MDP, int ModbusRegister, int NodeIdx)
         {
-            double m_Value = (double)0;
+            double m_Value = 0;
             int m_MDP = 0;
             MDP = 0;
             switch (DP)
@@ -688,7 +687,7 @@ namespace BC_Set
                     {
                         return false;
                     }
-                    if ((double)m_Value < 11)
+                    if (m_Value < 11)
                         MDP = 1;
                     else
                     {
@@ -797,7 +796,7 @@ namespace BC_Set
                         {
                             return false;
                         }
-                        if ((double)m_Value < 11)
+                        if (m_Value < 11)
                             MDP = 1;
                         else
                         {
@@ -920,22 +919,22 @@ namespace BC_Set
         {
             bool rc = true;
             int Error = 0;
-            double m_Value1 = 0;
-            double m_Value2 = 0;
-            double m_Value3 = 0;
-            double m_Value4 = 0;
-            double m_Value5 = 0;
-            double m_Value6 = 0;
-            double m_Value7 = 0;
-            double m_Value8 = 0;
-            double m_Value9 = 0;
-            double m_Value10 = 0;
-            double m_Value11 = 0;
-            double m_Value12 = 0;
-            double m_Value13 = 0;
-            double m_Value14 = 0;
-            double m_Value15 = 0;
-            double m_Value16 = 0;
+            double m_OUT2 = 0;
+            double m_OUT1 = 0;
+            double m_AOHI = 0;
+            double m_PVMD = 0;
+            double m_SPMD = 0;
+            double m_IN1U = 0;
+            double m_IN2U = 0;
+            double m_PB1 = 0;
+            double m_PB2 = 0;
+            double m_TI1 = 0;
+            double m_TI2 = 0;
+            double m_DP1 = 0;
+            double m_DP2 = 0;
+            double m_A1FN = 0;
+            double m_A2FN = 0;
+            double m_AOLO = 0;
             
             Global.m_UseLocalParameter = true;
             switch (GetModelType)
@@ -945,61 +944,61 @@ namespace BC_Set
                 case 3:
                 case 4:
                     {
-                        GetTCParamVal(GetModelType, "PVMD", ref m_Value4, true,true, ModbusRegister,NodeIdx);
+                        GetTCParamVal(GetModelType, "PVMD", ref m_PVMD, true,true, ModbusRegister,NodeIdx);
 
-                        GetTCParamVal(GetModelType, "SPMD", ref m_Value5, true,true, ModbusRegister, NodeIdx);
+                        GetTCParamVal(GetModelType, "SPMD", ref m_SPMD, true,true, ModbusRegister, NodeIdx);
                         
-                        if (m_Value4 == 0 && m_Value5 == 3)
+                        if (m_PVMD == 0 && m_SPMD == 3)
                             Error = 1;
-                        else if (m_Value4 == 1 && m_Value5 == 4)
+                        else if (m_PVMD == 1 && m_SPMD == 4)
                             Error = 2;
-                        else if (m_Value4 == 2 || m_Value4 == 3)
+                        else if (m_PVMD == 2 || m_PVMD == 3)
                         {
-                            if (m_Value5 == 3 || m_Value5 == 4)
+                            if (m_SPMD == 3 || m_SPMD == 4)
                                 Error = 3;
                         }
                         if (Error <= 0)
                         {
-                            GetTCParamVal(GetModelType, "OUT1", ref m_Value2, true, true, ModbusRegister, NodeIdx);
-                            GetTCParamVal(GetModelType, "OUT2", ref m_Value1, true, true, ModbusRegister, NodeIdx);
-                            GetTCParamVal(GetModelType, "PB1", ref m_Value8, true, true, ModbusRegister, NodeIdx);
-                            GetTCParamVal(GetModelType, "PB2", ref m_Value9, true, true, ModbusRegister, NodeIdx);
-                            GetTCParamVal(GetModelType, "TI1", ref m_Value10, true, true, ModbusRegister, NodeIdx);
-                            GetTCParamVal(GetModelType, "TI2", ref m_Value11, true, true, ModbusRegister, NodeIdx);
+                            GetTCParamVal(GetModelType, "OUT1", ref m_OUT1, true, true, ModbusRegister, NodeIdx);
+                            GetTCParamVal(GetModelType, "OUT2", ref m_OUT2, true, true, ModbusRegister, NodeIdx);
+                            GetTCParamVal(GetModelType, "PB1", ref m_PB1, true, true, ModbusRegister, NodeIdx);
+                            GetTCParamVal(GetModelType, "PB2", ref m_PB2, true, true, ModbusRegister, NodeIdx);
+                            GetTCParamVal(GetModelType, "TI1", ref m_TI1, true, true, ModbusRegister, NodeIdx);
+                            GetTCParamVal(GetModelType, "TI2", ref m_TI2, true, true, ModbusRegister, NodeIdx);
                             
-                            if (m_Value1 == 1)
+                            if (m_OUT2 == 1)
                             {
-                                if (m_Value2 == 1 || m_Value8 == 0 && m_Value10 == 0 || (m_Value9 == 0 && m_Value11 == 0))
+                                if (m_OUT1 == 1 || m_PB1 == 0 && m_TI1 == 0 || (m_PB2 == 0 && m_TI2 == 0))
                                     Error = 4;
                             }
                             if (Error <= 0)
                             {
-                                GetTCParamVal(GetModelType, "IN1U", ref m_Value6,true,true,ModbusRegister, NodeIdx);
+                                GetTCParamVal(GetModelType, "IN1U", ref m_IN1U,true,true,ModbusRegister, NodeIdx);
                                 
-                                GetTCParamVal(GetModelType, "IN2U", ref m_Value7, true, true, ModbusRegister, NodeIdx);
-                                GetTCParamVal(GetModelType, "DP1", ref m_Value12, true, true, ModbusRegister, NodeIdx);
-                                GetTCParamVal(GetModelType, "DP2", ref m_Value13, true, true, ModbusRegister, NodeIdx);
-                                GetTCParamVal(GetModelType, "A1FN", ref m_Value14, true, true, ModbusRegister, NodeIdx);
+                                GetTCParamVal(GetModelType, "IN2U", ref m_IN2U, true, true, ModbusRegister, NodeIdx);
+                                GetTCParamVal(GetModelType, "DP1", ref m_DP1, true, true, ModbusRegister, NodeIdx);
+                                GetTCParamVal(GetModelType, "DP2", ref m_DP2, true, true, ModbusRegister, NodeIdx);
+                                GetTCParamVal(GetModelType, "A1FN", ref m_A1FN, true, true, ModbusRegister, NodeIdx);
                                 
-                                GetTCParamVal(GetModelType, "A2FN", ref m_Value15, true, true, ModbusRegister, NodeIdx);
+                                GetTCParamVal(GetModelType, "A2FN", ref m_A2FN, true, true, ModbusRegister, NodeIdx);
                                 
-                                if (m_Value4 == 2 || m_Value4 == 3 || m_Value5 == 3 || m_Value5 == 4 || (m_Value14 >= 10 && m_Value14 <= 13 || m_Value15 >= 10 && m_Value15 <= 13))
+                                if (m_PVMD == 2 || m_PVMD == 3 || m_SPMD == 3 || m_SPMD == 4 || (m_A1FN >= 10 && m_A1FN <= 13 || m_A2FN >= 10 && m_A2FN <= 13))
                                 {
-                                    if (m_Value6 != m_Value7 || m_Value12 != m_Value13)
+                                    if (m_IN1U != m_IN2U || m_DP1 != m_DP2)
                                         Error = 5;
                                 }
                                 if (Error <= 0)
                                 {
-                                    if (m_Value1 == 2 && m_Value15 == 0)
+                                    if (m_OUT2 == 2 && m_A2FN == 0)
                                         Error = 6;
-                                    if (Error <= 0 && m_Value14 == 1 && m_Value15 == 1)
+                                    if (Error <= 0 && m_A1FN == 1 && m_A2FN == 1)
                                         Error = 7;
                                     if (Error <= 0)
                                     {
-                                        GetTCParamVal(GetModelType, "AOLO", ref m_Value16, true, true, ModbusRegister, NodeIdx);
+                                        GetTCParamVal(GetModelType, "AOLO", ref m_AOLO, true, true, ModbusRegister, NodeIdx);
                                         
-                                        GetTCParamVal(GetModelType, "AOHI", ref m_Value3, true, true, ModbusRegister, NodeIdx);
-                                        if (m_Value16 == m_Value3)
+                                        GetTCParamVal(GetModelType, "AOHI", ref m_AOHI, true, true, ModbusRegister, NodeIdx);
+                                        if (m_AOLO == m_AOHI)
                                             Error = 19;
                                     }
                                 }
@@ -1028,25 +1027,25 @@ namespace BC_Set
                 case 84:
                 case 85:
                     {
-                        GetTCParamVal(GetModelType, "OUT1", ref m_Value2, true, true, ModbusRegister, NodeIdx);
-                        GetTCParamVal(GetModelType, "OUT2", ref m_Value1, true, true, ModbusRegister, NodeIdx);
+                        GetTCParamVal(GetModelType, "OUT1", ref m_OUT1, true, true, ModbusRegister, NodeIdx);
+                        GetTCParamVal(GetModelType, "OUT2", ref m_OUT2, true, true, ModbusRegister, NodeIdx);
                         if (GetModelType == 37 || GetModelType == 38)
                         {
-                            GetTCParamVal(GetModelType, "PB1", ref m_Value8, true, true, ModbusRegister, NodeIdx);
-                            GetTCParamVal(GetModelType, "TI1", ref m_Value10, true, true, ModbusRegister, NodeIdx);
+                            GetTCParamVal(GetModelType, "PB1", ref m_PB1, true, true, ModbusRegister, NodeIdx);
+                            GetTCParamVal(GetModelType, "TI1", ref m_TI1, true, true, ModbusRegister, NodeIdx);
                         }
                         else
                         {
-                            GetTCParamVal(GetModelType, "PB", ref m_Value8, true, true, ModbusRegister, NodeIdx);
-                            GetTCParamVal(GetModelType, "TI", ref m_Value10, true, true, ModbusRegister, NodeIdx);
+                            GetTCParamVal(GetModelType, "PB", ref m_PB1, true, true, ModbusRegister, NodeIdx);
+                            GetTCParamVal(GetModelType, "TI", ref m_TI1, true, true, ModbusRegister, NodeIdx);
                         }
                         if (GetModelType == 37 || GetModelType == 38)
                         {
-                            if (m_Value1 == 1 || m_Value1 == 2)
+                            if (m_OUT2 == 1 || m_OUT2 == 2)
                             {
-                                if (m_Value2 == 4 || m_Value2 == 5 || m_Value2 == 6)
+                                if (m_OUT1 == 4 || m_OUT1 == 5 || m_OUT1 == 6)
                                     Error = 4;
-                                else if (m_Value8 == 0 || m_Value10 == 0)
+                                else if (m_PB1 == 0 || m_TI1 == 0)
                                     Error = 4;
                             }
                         }
