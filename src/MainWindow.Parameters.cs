@@ -635,14 +635,14 @@ namespace BC_Set
 
             if (GetModelType != 125)
             {
-                if (GetTCParam(GetModelType, Param, ref RegisterAddr, ref DecimalNum, ref ScaleLo, ref ScaleHi, false, ResetSocket, false, ModbusRegister, NodeIdx) == false)
+                if (GetTCParam(GetModelType, Param, ref RegisterAddr, ref DecimalNum, ref ScaleHi, ref ScaleLo, false, ResetSocket, false, ModbusRegister, NodeIdx) == false)
                 {
                     return Status;
                 }
             }
             else
             {
-                if (GetTCParam(GetModelType, Param, ref RegisterAddr, ref DecimalNum, ref ScaleLo, ref ScaleHi, ResetSocket, true, true, ModbusRegister, NodeIdx) == false)
+                if (GetTCParam(GetModelType, Param, ref RegisterAddr, ref DecimalNum, ref ScaleHi, ref ScaleLo, ResetSocket, true, true, ModbusRegister, NodeIdx) == false)
                 {
                     return Status;
                 }
@@ -682,7 +682,7 @@ namespace BC_Set
 
             if (GetModelType == 10 && Param == "ALTM")
             {
-                strArray = sValue.ToString().Split(Global.m_DecimalSeparator.ToCharArray());
+                strArray = sValue.Split(Global.m_DecimalSeparator.ToCharArray());
 
                 if (strArray.Length > 1)
                 {
@@ -717,7 +717,7 @@ namespace BC_Set
                     }
                     else
                     {
-                        sVal = FloatToMbs(GetModelType, ScaleHi, Value, DecimalNum, ModbusRegister);
+                        sVal = FloatToMbs(GetModelType, ScaleLo, Value, DecimalNum, ModbusRegister);
                     }
 
                     WriteData[0] = HIBYTE(sVal);
@@ -726,7 +726,7 @@ namespace BC_Set
             }
             else
             {
-                sVal = FloatToMbs(GetModelType, ScaleHi, Value, DecimalNum, ModbusRegister);
+                sVal = FloatToMbs(GetModelType, ScaleLo, Value, DecimalNum, ModbusRegister);
                 WriteData[0] = HIBYTE(sVal);
                 WriteData[1] = LOBYTE(sVal);
             }
@@ -963,7 +963,7 @@ namespace BC_Set
             ObservableCollection<Global.ControllerData> l_collection = null;
             int i = 4;
             int l_count = 0;
-            int bugCount = 0;
+            int gridCount = 0;
             bool isEnable = false;
 
             string l_progCode = Global.m_ParameterContentList[l_Keys.IndexOf("PROG") - 4].Substring(Global.m_ParameterContentList[l_Keys.IndexOf("PROG") - 4].LastIndexOf(Global.m_DecimalSeparator) + 1, Global.m_ParameterContentList[l_Keys.IndexOf("PROG") - 4].Length - Global.m_ParameterContentList[l_Keys.IndexOf("PROG") - 4].LastIndexOf(Global.m_DecimalSeparator) - 1);
@@ -975,7 +975,7 @@ namespace BC_Set
                     if (l_count == 0)
                     {
                         l_collection = new ObservableCollection<Global.ControllerData>();
-                        bugCount++;
+                        gridCount++;
                     }
 
                     isEnable = false;
@@ -991,7 +991,7 @@ namespace BC_Set
                     {
                         if (l_count == 0)
                         {
-                            bugCount--;
+                            gridCount--;
                         }
                         i++;
                         continue;
@@ -1069,12 +1069,12 @@ namespace BC_Set
                         CheckContent(Global.m_ModelNameList[NodeIdx], l_Key[0], l_progCode, ref l_items, l_Keys);
                         string l_value = "";
 
-                        int l_collectionContent = VarToComboBox(l_Keys[i], NodeIdx, Convert.ToInt32(Global.m_ParameterContentList[(i - 4)]), 
+                        int l_itemIdx = VarToComboBox(l_Keys[i], NodeIdx, Convert.ToInt32(Global.m_ParameterContentList[(i - 4)]), 
                                                                 l_Keys, l_items);
 
-                        if (l_collectionContent < l_items.Count)
+                        if (l_itemIdx < l_items.Count)
                         {
-                            if (l_collectionContent == -1)
+                            if (l_itemIdx == -1)
                             {
                                 l_value = l_items[0];
 
@@ -1098,7 +1098,7 @@ namespace BC_Set
                             }
                             else
                             {
-                                l_value = l_items[l_collectionContent];
+                                l_value = l_items[l_itemIdx];
                             }
                         }
                         else
@@ -1139,14 +1139,14 @@ namespace BC_Set
                     if (l_count >= Global.m_MaxRowCount || i == (l_Keys.Count - 1))
                     {
                         l_count = 0;
-                        dgList[bugCount - 1].ItemsSource = l_collection;
+                        dgList[gridCount - 1].ItemsSource = l_collection;
                     }
                     i++;
                 }
 
                 if (l_count > 0)
                 {
-                    dgList[bugCount - 1].ItemsSource = l_collection;
+                    dgList[gridCount - 1].ItemsSource = l_collection;
                 }
             }
             catch (Exception ex)
@@ -1156,7 +1156,7 @@ namespace BC_Set
 
             for (int k = 0; k < dgList.Count; k++)
             {
-                if (k < bugCount)
+                if (k < gridCount)
                 {
                     dgList[k].Visibility = Visibility.Visible;
                 }

@@ -25,13 +25,13 @@ namespace BC_Set
         #region "Function Call"
 
         //=================================================
-        //  Pase Function
+        //  Paste Function
         //=================================================
         private bool PasteFunction(String Mode)
         {
             try
             {
-                bool WriteFlash = false;
+                bool ConnectSuccess = false;
                 byte address = 0;
                 byte baudrate = 0;
                 byte databit = 0;
@@ -193,12 +193,12 @@ namespace BC_Set
                                 }
 
                                 
-                                string[] tmpBuf002 = Global.IniFileControl.ContentReader(keysPath, "OFS1", "", System.Environment.CurrentDirectory + "\\" + "ControllerTable.ini").Split(';');
-                                if (tmpBuf002[0] != "")
+                                string[] nodeOfs1 = Global.IniFileControl.ContentReader(keysPath, "OFS1", "", System.Environment.CurrentDirectory + "\\" + "ControllerTable.ini").Split(';');
+                                if (nodeOfs1[0] != "")
                                 {
-                                    lbyte2 = Global.m_ReadDataBufferList[Global.m_CopySource][Convert.ToInt32(tmpBuf002[0]) * 2 + 1];
+                                    lbyte2 = Global.m_ReadDataBufferList[Global.m_CopySource][Convert.ToInt32(nodeOfs1[0]) * 2 + 1];
 
-                                    Global.m_16BRegister[SelectedIdx] = (int)lbyte2;
+                                    Global.m_16BRegister[SelectedIdx] = lbyte2;
                                 }
                             }
                         }
@@ -221,7 +221,7 @@ namespace BC_Set
                         for (int i = 4; i < keysBuf2.Count; i++)
                         {
                             //Display setting value on TextBox
-                            string strTmpVal = GetTCParamValStr(Convert.ToInt32(PromCode[0]), keysBuf2[i], ref WriteFlash, true, Global.m_16BRegister[ControllerTab.SelectedIndex], ControllerTab.SelectedIndex);
+                            string strTmpVal = GetTCParamValStr(Convert.ToInt32(PromCode[0]), keysBuf2[i], ref ConnectSuccess, true, Global.m_16BRegister[ControllerTab.SelectedIndex], ControllerTab.SelectedIndex);
                             Global.m_ParameterContentList.Add(strTmpVal);
                         }
                         
@@ -269,7 +269,6 @@ namespace BC_Set
                         }
                         else
                         {
-                            string iniPath_002 = System.Environment.CurrentDirectory + "\\" + "Product.ini";
                             string ModelName = Global.IniFileControl.ContentReader("ControllerList", Global.m_ModelNameList[ControllerTab.SelectedIndex], Global.m_ModelNameList[ControllerTab.SelectedIndex], System.Environment.CurrentDirectory + "\\" + "Product.ini");
 
                             fileName = "BC_Set Pro-" + ModelName + ".cfg";
@@ -278,7 +277,6 @@ namespace BC_Set
                     else
                     {
                         //Get Product Name                        
-                        string iniPath_002 = System.Environment.CurrentDirectory + "\\" + "Product.ini";
                         string ModelName = Global.IniFileControl.ContentReader("ControllerList", Global.m_ModelNameList[ControllerTab.SelectedIndex], Global.m_ModelNameList[ControllerTab.SelectedIndex], System.Environment.CurrentDirectory + "\\" + "Product.ini");
 
                         fileName = "BC_Set Pro-" + ModelName + ".cfg";
@@ -314,16 +312,16 @@ namespace BC_Set
             {
                 if (ControllerTab.SelectedIndex != -1)
                 {
-                    bool WriteFlash = false;
+                    bool UpdateTab = false;
                     
                     //Read Node Parameter
-                    bool retVal = ReadControllerParameter(ControllerTab.SelectedIndex, true, false, IsWriteData, ref WriteFlash, -1);
+                    bool retVal = ReadControllerParameter(ControllerTab.SelectedIndex, true, false, IsWriteData, ref UpdateTab, -1);
 
                     if (retVal)
                     {
                         System.Windows.Controls.TabItem ctrlTabItem = ControllerTab.Items[ControllerTab.SelectedIndex] as System.Windows.Controls.TabItem;
                         
-                        if (WriteFlash)
+                        if (UpdateTab)
                         {
                             if (Global.m_ModelNameList[ControllerTab.SelectedIndex] == "L41")
                             {
@@ -334,7 +332,6 @@ namespace BC_Set
                                 }
                                 else
                                 {
-                                    string iniPath_002 = System.Environment.CurrentDirectory + "\\" + "Product.ini";
                                     string ModelName = Global.IniFileControl.ContentReader("ControllerList", Global.m_ModelNameList[ControllerTab.SelectedIndex], Global.m_ModelNameList[ControllerTab.SelectedIndex], System.Environment.CurrentDirectory + "\\" + "Product.ini");
 
                                     ctrlTabItem.Header = BC_Set.Properties.Resources.Addr_ + Global.m_NodeAddrList[ControllerTab.SelectedIndex].ToString() + "[" + ModelName + "]";
@@ -343,7 +340,6 @@ namespace BC_Set
                             }
                             else
                             {
-                                string iniPath_002 = System.Environment.CurrentDirectory + "\\" + "Product.ini";
                                 string ModelName = Global.IniFileControl.ContentReader("ControllerList", Global.m_ModelNameList[ControllerTab.SelectedIndex], Global.m_ModelNameList[ControllerTab.SelectedIndex], System.Environment.CurrentDirectory + "\\" + "Product.ini");
 
                                 ctrlTabItem.Header = BC_Set.Properties.Resources.Addr_ + Global.m_NodeAddrList[ControllerTab.SelectedIndex].ToString() + "[" + ModelName + "]";
@@ -446,13 +442,13 @@ namespace BC_Set
                                     {
                                         Global.m_ParameterContentList[i - 4] = "1";
                                         nodeBuf = Global.IniFileControl.ContentReader(Global.m_ModelNameList[NodeIdx], keysBuf[i], "", System.Environment.CurrentDirectory + "\\" + "ControllerTable.ini").Split(';');
-                                        Global.m_ReadDataBufferList[NodeIdx][Convert.ToInt32(nodeBuf[0]) * 2 + 1] = Convert.ToByte(1);
+                                        Global.m_ReadDataBufferList[NodeIdx][Convert.ToInt32(nodeBuf[0]) * 2 + 1] = 1;
                                     }
                                     else
                                     {
                                         Global.m_ParameterContentList[i - 4] = "0";
                                         nodeBuf = Global.IniFileControl.ContentReader(Global.m_ModelNameList[NodeIdx], keysBuf[i], "", System.Environment.CurrentDirectory + "\\" + "ControllerTable.ini").Split(';');
-                                        Global.m_ReadDataBufferList[NodeIdx][Convert.ToInt32(nodeBuf[0]) * 2 + 1] = Convert.ToByte(0);
+                                        Global.m_ReadDataBufferList[NodeIdx][Convert.ToInt32(nodeBuf[0]) * 2 + 1] = 0;
                                     }
                                 }
                             }

@@ -55,8 +55,8 @@ namespace BC_Set
                     GetTCParamVal(GetModelType, "INPT", ref GetInptType, true, true, ModbusRegister, NodeIdx);
                     if ((Convert.ToInt32(DataValue) > 1) && (GetInptType < 15))
                     {
-                        string[] Data = global::BC_Set.Properties.Resources.TheContentOf___.Split('^');
-                        MessageBox.Show(Data[0] + Param + Data[1], global::BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
+                        string[] Data = BC_Set.Properties.Resources.TheContentOf___.Split('^');
+                        MessageBox.Show(Data[0] + Param + Data[1], BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
                         return false;
                     }
                 }
@@ -66,8 +66,8 @@ namespace BC_Set
                     GetTCParamVal(GetModelType, "INPT", ref GetInptType, true, true, ModbusRegister, NodeIdx);
                     if ((Convert.ToInt32(DataValue) > 1) && (GetInptType < 11))
                     {
-                        string[] Data = global::BC_Set.Properties.Resources.TheContentOf___.Split('^');
-                        MessageBox.Show(Data[0] + Param + Data[1], global::BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
+                        string[] Data = BC_Set.Properties.Resources.TheContentOf___.Split('^');
+                        MessageBox.Show(Data[0] + Param + Data[1], BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
                         return false;
                     }
                 }
@@ -76,8 +76,8 @@ namespace BC_Set
                     GetTCParamVal(GetModelType, "INPT", ref GetInptType, true, true, ModbusRegister, NodeIdx);
                     if ((Convert.ToInt32(DataValue) > 1) && (GetInptType < 13))
                     {
-                        string[] Data = global::BC_Set.Properties.Resources.TheContentOf___.Split('^');
-                        MessageBox.Show(Data[0] + Param + Data[1], global::BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
+                        string[] Data = BC_Set.Properties.Resources.TheContentOf___.Split('^');
+                        MessageBox.Show(Data[0] + Param + Data[1], BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
                         return false;
                     }
                 }
@@ -92,8 +92,8 @@ namespace BC_Set
                 GetTCParamVal(GetModelType, "OFS2", ref GetInptType, true, true, ModbusRegister, NodeIdx);
                 if ((Convert.ToInt32(DataValue) == 2) && (GetInptType != 1))
                 {
-                    string[] Data = global::BC_Set.Properties.Resources.TheContentOf___.Split('^');
-                    MessageBox.Show(Data[0] + Param + Data[1], global::BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
+                    string[] Data = BC_Set.Properties.Resources.TheContentOf___.Split('^');
+                    MessageBox.Show(Data[0] + Param + Data[1], BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
                     return false;
                 }
             }
@@ -106,11 +106,11 @@ namespace BC_Set
                         if ((Value == "D.H.HO") || (Value == "D.L.HO") ||
                             (Value == "P.H.HO") || (Value == "P.L.HO"))
                         {
-                            string[] Data = global::BC_Set.Properties.Resources.PleaseUpdate___.Split('^');
+                            string[] Data = BC_Set.Properties.Resources.PleaseUpdate___.Split('^');
                             string MyPath = Environment.CurrentDirectory + "\\" + "Product.ini";
                             string ModelName = Global.IniFileControl.ContentReader("ControllerList"
                                 , Global.m_ModelNameList[NodeIdx], Global.m_ModelNameList[NodeIdx], MyPath);
-                            MessageBox.Show(Data[0] + ModelName + Data[1], global::BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
+                            MessageBox.Show(Data[0] + ModelName + Data[1], BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
                             return false;
                         }
                 }
@@ -123,8 +123,8 @@ namespace BC_Set
                     GetTCParamVal(GetModelType, "INPT1", ref GetInptType, true, true, ModbusRegister, NodeIdx);
                     if ((Convert.ToInt32(DataValue) > 1) && (GetInptType < 15))
                     {
-                        string[] Data = global::BC_Set.Properties.Resources.TheContentOf___.Split('^');
-                        MessageBox.Show(Data[0] + Param + Data[1], global::BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
+                        string[] Data = BC_Set.Properties.Resources.TheContentOf___.Split('^');
+                        MessageBox.Show(Data[0] + Param + Data[1], BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
                         return false;
                     }
                 }
@@ -138,8 +138,8 @@ namespace BC_Set
                     Global.m_UseLocalParameter = false;
                     if (Convert.ToDouble(Value) == GetShift)
                     {
-                        string[] Data = global::BC_Set.Properties.Resources.TheContentOf___.Split('^');
-                        MessageBox.Show(Data[0] + Param + Data[1], global::BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
+                        string[] Data = BC_Set.Properties.Resources.TheContentOf___.Split('^');
+                        MessageBox.Show(Data[0] + Param + Data[1], BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
                         return false;
                     }
                 }
@@ -150,8 +150,8 @@ namespace BC_Set
                     Global.m_UseLocalParameter = false;
                     if (Convert.ToDouble(Value) == GetShift)
                     {
-                        string[] Data = global::BC_Set.Properties.Resources.TheContentOf___.Split('^');
-                        MessageBox.Show(Data[0] + Param + Data[1], global::BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
+                        string[] Data = BC_Set.Properties.Resources.TheContentOf___.Split('^');
+                        MessageBox.Show(Data[0] + Param + Data[1], BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
                         return false;
                     }
                 }
@@ -162,8 +162,8 @@ namespace BC_Set
                     Global.m_UseLocalParameter = false;
                     if (Convert.ToDouble(Value) == GetShift)
                     {
-                        string[] Data = global::BC_Set.Properties.Resources.TheContentOf___.Split('^');
-                        MessageBox.Show(Data[0] + Param + Data[1], global::BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
+                        string[] Data = BC_Set.Properties.Resources.TheContentOf___.Split('^');
+                        MessageBox.Show(Data[0] + Param + Data[1], BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
                         return false;
                     }
                 }
@@ -174,8 +174,8 @@ namespace BC_Set
                     Global.m_UseLocalParameter = false;
                     if (Convert.ToDouble(Value) == GetShift)
                     {
-                        string[] Data = global::BC_Set.Properties.Resources.TheContentOf___.Split('^');
-                        MessageBox.Show(Data[0] + Param + Data[1], global::BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
+                        string[] Data = BC_Set.Properties.Resources.TheContentOf___.Split('^');
+                        MessageBox.Show(Data[0] + Param + Data[1], BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
                         return false;
                     }
                 }
@@ -186,8 +186,8 @@ namespace BC_Set
                     Global.m_UseLocalParameter = false;
                     if (Convert.ToDouble(Value) == GetShift)
                     {
-                        string[] Data = global::BC_Set.Properties.Resources.TheContentOf___.Split('^');
-                        MessageBox.Show(Data[0] + Param + Data[1], global::BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
+                        string[] Data = BC_Set.Properties.Resources.TheContentOf___.Split('^');
+                        MessageBox.Show(Data[0] + Param + Data[1], BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
                         return false;
                     }
                 }
@@ -198,8 +198,8 @@ namespace BC_Set
                     Global.m_UseLocalParameter = false;
                     if (Convert.ToDouble(Value) == GetShift)
                     {
-                        string[] Data = global::BC_Set.Properties.Resources.TheContentOf___.Split('^');
-                        MessageBox.Show(Data[0] + Param + Data[1], global::BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
+                        string[] Data = BC_Set.Properties.Resources.TheContentOf___.Split('^');
+                        MessageBox.Show(Data[0] + Param + Data[1], BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
                         return false;
                     }
                 }
@@ -210,8 +210,8 @@ namespace BC_Set
                     Global.m_UseLocalParameter = false;
                     if (Convert.ToDouble(Value) == GetShift)
                     {
-                        string[] Data = global::BC_Set.Properties.Resources.TheContentOf___.Split('^');
-                        MessageBox.Show(Data[0] + Param + Data[1], global::BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
+                        string[] Data = BC_Set.Properties.Resources.TheContentOf___.Split('^');
+                        MessageBox.Show(Data[0] + Param + Data[1], BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
                         return false;
                     }
                 }
@@ -222,8 +222,8 @@ namespace BC_Set
                     Global.m_UseLocalParameter = false;
                     if (Convert.ToDouble(Value) == GetShift)
                     {
-                        string[] Data = global::BC_Set.Properties.Resources.TheContentOf___.Split('^');
-                        MessageBox.Show(Data[0] + Param + Data[1], global::BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
+                        string[] Data = BC_Set.Properties.Resources.TheContentOf___.Split('^');
+                        MessageBox.Show(Data[0] + Param + Data[1], BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
                         return false;
                     }
                 }
@@ -234,8 +234,8 @@ namespace BC_Set
                     Global.m_UseLocalParameter = false;
                     if (Convert.ToDouble(Value) == GetShift)
                     {
-                        string[] Data = global::BC_Set.Properties.Resources.TheContentOf___.Split('^');
-                        MessageBox.Show(Data[0] + Param + Data[1], global::BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
+                        string[] Data = BC_Set.Properties.Resources.TheContentOf___.Split('^');
+                        MessageBox.Show(Data[0] + Param + Data[1], BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
                         return false;
                     }
                 }
@@ -246,8 +246,8 @@ namespace BC_Set
                     Global.m_UseLocalParameter = false;
                     if (Convert.ToDouble(Value) == GetShift)
                     {
-                        string[] Data = global::BC_Set.Properties.Resources.TheContentOf___.Split('^');
-                        MessageBox.Show(Data[0] + Param + Data[1], global::BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
+                        string[] Data = BC_Set.Properties.Resources.TheContentOf___.Split('^');
+                        MessageBox.Show(Data[0] + Param + Data[1], BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
                         return false;
                     }
                 }
@@ -271,7 +271,7 @@ namespace BC_Set
                 }
                 else if (CheckRule != "")
                 {
-                    MessageBox.Show(CheckRule, global::BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
+                    MessageBox.Show(CheckRule, BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
                 }
                 return false;
             }
@@ -287,13 +287,13 @@ namespace BC_Set
             // 是否超過極大值
             if (Convert.ToDouble(ParamVal) > Convert.ToDouble(RngHi))
             {
-                string[] Data = global::BC_Set.Properties.Resources.TheValueInFieldCannotBeMoreThen.Split('^');
+                string[] Data = BC_Set.Properties.Resources.TheValueInFieldCannotBeMoreThen.Split('^');
                 ExceptionMessage = Data[0] + Param + Data[1] + RngHi + Data[2];
             }
             // 是否低於極小值
             else if (Convert.ToDouble(ParamVal) < Convert.ToDouble(RngLo))
             {
-                string[] Data = global::BC_Set.Properties.Resources.TheValueInFieldCannotBeLessThen.Split('^');
+                string[] Data = BC_Set.Properties.Resources.TheValueInFieldCannotBeLessThen.Split('^');
                 ExceptionMessage = Data[0] + Param + Data[1] + RngLo + Data[2];
             }
             // 是否小數點大於合理值
@@ -304,21 +304,21 @@ namespace BC_Set
                     Para = ParamVal.Substring(ParamVal.IndexOf(Global.m_DecimalSeparator) + 1, ParamVal.Length - ParamVal.IndexOf(Global.m_DecimalSeparator) - 1);
                     if (Para.Length < 2)
                     {
-                        ExceptionMessage = Param + ":" + global::BC_Set.Properties.Resources.TheInputFormatError___;
+                        ExceptionMessage = Param + ":" + BC_Set.Properties.Resources.TheInputFormatError___;
                     }
                     else if (Convert.ToDouble(Para) > 59)
                     {
                         ReasonableRange = ParamVal.Substring(0, ParamVal.IndexOf(Global.m_DecimalSeparator)) + ":59";
-                        Para = global::BC_Set.Properties.Resources.Hour + ":" + global::BC_Set.Properties.Resources.Minute;
-                        string[] Data = global::BC_Set.Properties.Resources.TheValueInFieldCannotBeMoreThen.Split('^');
+                        Para = BC_Set.Properties.Resources.Hour + ":" + BC_Set.Properties.Resources.Minute;
+                        string[] Data = BC_Set.Properties.Resources.TheValueInFieldCannotBeMoreThen.Split('^');
                         ExceptionMessage = Data[0] + Para + Data[1] + ReasonableRange + Data[2];
                     }
                 }
                 else if (Convert.ToDouble(ParamVal) > 59)
                 {
                     ReasonableRange = "0:59";
-                    Para = global::BC_Set.Properties.Resources.Hour + ":" + global::BC_Set.Properties.Resources.Minute;
-                    string[] Data = global::BC_Set.Properties.Resources.TheValueInFieldCannotBeMoreThen.Split('^');
+                    Para = BC_Set.Properties.Resources.Hour + ":" + BC_Set.Properties.Resources.Minute;
+                    string[] Data = BC_Set.Properties.Resources.TheValueInFieldCannotBeMoreThen.Split('^');
                     ExceptionMessage = Data[0] + Para + Data[1] + ReasonableRange + Data[2];
                 }
             }
@@ -329,7 +329,7 @@ namespace BC_Set
                 {
                     if (Convert.ToDouble(ParamVal) == Convert.ToDouble(RngHi))
                     {
-                        string[] Data = global::BC_Set.Properties.Resources.TheValueInFieldCannotBeMoreThen.Split('^');
+                        string[] Data = BC_Set.Properties.Resources.TheValueInFieldCannotBeMoreThen.Split('^');
                         ExceptionMessage = Data[0] + Param + Data[1] + RngHi + Data[2];
                     }
                 }
@@ -337,7 +337,7 @@ namespace BC_Set
                 {
                     if (Convert.ToDouble(ParamVal) == Convert.ToDouble(RngLo))
                     {
-                        string[] Data = global::BC_Set.Properties.Resources.TheValueInFieldCannotBeLessThen.Split('^');
+                        string[] Data = BC_Set.Properties.Resources.TheValueInFieldCannotBeLessThen.Split('^');
                         ExceptionMessage = Data[0] + Param + Data[1] + RngLo + Data[2];
                     }
                 }
@@ -351,8 +351,8 @@ namespace BC_Set
             bool canconvert = float.TryParse(CheckContent, out x);
             if (canconvert == false)
             {
-                string[] Data = global::BC_Set.Properties.Resources.TheContentOf___.Split('^');
-                MessageBox.Show(Data[0] + ParamName + Data[1], global::BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
+                string[] Data = BC_Set.Properties.Resources.TheContentOf___.Split('^');
+                MessageBox.Show(Data[0] + ParamName + Data[1], BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
                 return false;
             }
             return true;
@@ -361,10 +361,10 @@ namespace BC_Set
             ref string RngLo, bool ResetSocket, int ModbusRegister, int NodeIdx)
         {
             int GetInptType;
-            int ParamDecimal, GetProgDecimal;
-            int GetLCUT;
+            int ParamDecimal, CurrentUnit;
+            int RngDecimal;
             int TempLen, TempIdxSta, TempIdxRel, TempIdxBak, TempIdxSym;
-            bool ExtractSuccess, TempReaded, HeadReaded, LcutConverted, PlaceHolder;
+            bool ExtractSuccess, TempReaded, HeadReaded, LcutConverted, ToFahrenheit;
             bool SensorFunctCfg, RngPvFunctCfg;
             string ReadKey, ParamRangeContent, TempKey;
             double TempContent, TempContent2, In1Type;
@@ -374,8 +374,8 @@ namespace BC_Set
 
             GetInptType = 0;
             ParamDecimal = 0;
-            GetProgDecimal = 0;
-            GetLCUT = 0;
+            CurrentUnit = 0;
+            RngDecimal = 0;
             TempLen = 0;
             TempIdxSta = 0;
             TempIdxRel = 0;
@@ -385,7 +385,7 @@ namespace BC_Set
             TempReaded = false;
             HeadReaded = false;
             LcutConverted = true;
-            PlaceHolder = false;
+            ToFahrenheit = false;
             SensorFunctCfg = false;
             RngPvFunctCfg = false;
 
@@ -410,8 +410,8 @@ namespace BC_Set
 
             // 取得currentUnit
             Global.m_UseLocalParameter = true;
-            GetProgDecimal = GetParamUnit(GetModelType, Param, ModbusRegister, NodeIdx);
-            if (GetProgDecimal == -1)
+            CurrentUnit = GetParamUnit(GetModelType, Param, ModbusRegister, NodeIdx);
+            if (CurrentUnit == -1)
             {
                 Global.m_UseLocalParameter = false;
                 return ExtractSuccess;
@@ -484,7 +484,7 @@ namespace BC_Set
                             GetTCParamVal(GetModelType, "IN1", ref In1Type, true, true, ModbusRegister, NodeIdx);
                             GetInptRanges(1, (int)In1Type, ref Min_Rng1, ref Max_Rng1);
                             if ((In1Type < 11) && (IN1U > 0))
-                                PlaceHolder = true;
+                                ToFahrenheit = true;
                             break;
                         case 2:
                             GetTCParamVal(GetModelType, "IN2", ref TempContent2, true, true, ModbusRegister, NodeIdx);
@@ -503,10 +503,10 @@ namespace BC_Set
                             if (Convert.ToDouble(Max_Rng1) > Convert.ToDouble(Max_Rng2))
                                 Max_Rng1 = Max_Rng2;
                             if ((IN1U > 0) && (IN1U == IN2U) && (DP1 == DP2))
-                                PlaceHolder = true;
+                                ToFahrenheit = true;
                             break;
                     }
-                    if (PlaceHolder)
+                    if (ToFahrenheit)
                     {
                         Min_Rng1 = DCToDF(Min_Rng1, true);
                         Max_Rng1 = DCToDF(Max_Rng1, true);
@@ -545,7 +545,7 @@ namespace BC_Set
                         RngLo = CutDecimal(1, -200);
                         RngHi = CutDecimal(1, 200);
                         LcutConverted = false;
-                        PlaceHolder = true;
+                        ToFahrenheit = true;
                         break;
                     case 6:	// PV
                     case 7:	// SV
@@ -553,16 +553,16 @@ namespace BC_Set
                         GetInptRanges(1, (int)TempContent2, ref RngLo, ref RngHi);
                         LcutConverted = true;
                         if (TempContent2 < 11)
-                            PlaceHolder = true;
+                            ToFahrenheit = true;
                         break;
                     default:	// Undefined
                         RngLo = "1";
                         RngHi = "45536";
                         break;
                 }
-                if (PlaceHolder)
+                if (ToFahrenheit)
                 {
-                    if (GetProgDecimal > 0)
+                    if (CurrentUnit > 0)
                     {
                         RngLo = DCToDF(RngLo, LcutConverted);
                         RngHi = DCToDF(RngHi, LcutConverted);
@@ -610,7 +610,7 @@ namespace BC_Set
                     RngHi = GetTCParamValStr(GetModelType, "SP1H", ref RngPvFunctCfg, ResetSocket, ModbusRegister, NodeIdx);
                     if (SensorFunctCfg)
                     {
-                        if (GetProgDecimal > 0)
+                        if (CurrentUnit > 0)
                         {
                             RngLo = DCToDF(RngLo, LcutConverted);
                         }
@@ -622,7 +622,7 @@ namespace BC_Set
                     RngHi = Max_Rng1;
                     if (SensorFunctCfg)
                     {
-                        if (GetProgDecimal > 0)
+                        if (CurrentUnit > 0)
                         {
                             RngHi = DCToDF(RngHi, LcutConverted);
                         }
@@ -775,7 +775,7 @@ namespace BC_Set
             }
             if (!SensorFunctCfg)
             {
-                if ((ParamRangeContent.IndexOf("oC") != -1) && (GetProgDecimal >= 1))
+                if ((ParamRangeContent.IndexOf("oC") != -1) && (CurrentUnit >= 1))
                 {
                     if ((!TempReaded) && ParamRangeContent.IndexOf("H") == -1)
                     {
@@ -789,7 +789,7 @@ namespace BC_Set
                 }
                 else if (ParamRangeContent.IndexOf("oF") != -1)
                 {
-                    if ((GetProgDecimal == 0) || (GetProgDecimal == 2))
+                    if ((CurrentUnit == 0) || (CurrentUnit == 2))
                     {
                         if ((!TempReaded) && ParamRangeContent.IndexOf("H") == -1)
                         {
@@ -803,28 +803,28 @@ namespace BC_Set
                 }
             }
             // 偵測是否該範圍是根據decimal而定
-            if ((ParamRange[2].IndexOf("*") != -1) || (ParamRange[2].IndexOf("#") != -1) && (GetProgDecimal >= 0))
+            if ((ParamRange[2].IndexOf("*") != -1) || (ParamRange[2].IndexOf("#") != -1) && (CurrentUnit >= 0))
             {
                 ExtractSuccess = GetParamDec(GetModelType, Param, ref ParamDecimal, ModbusRegister, NodeIdx);
                 if (!TempReaded)
                 {
                    if (GetModelType != 53 || (Param != "LCUT1") && (Param != "SB") && (Param != "LCUT2"))
                     {
-                        GetLCUT = GetDecimal(RngLo);
-                        if (ParamDecimal - GetLCUT >= 0)
-                            RngLOx = 1d / Global.ControllerDec[ParamDecimal - GetLCUT];
+                        RngDecimal = GetDecimal(RngLo);
+                        if (ParamDecimal - RngDecimal >= 0)
+                            RngLOx = 1d / Global.ControllerDec[ParamDecimal - RngDecimal];
                         else
-                            RngLOx = Global.ControllerDec[GetLCUT - ParamDecimal];
+                            RngLOx = Global.ControllerDec[RngDecimal - ParamDecimal];
                         RngLo = CutDecimal(ParamDecimal, (Convert.ToDouble(RngLo) * RngLOx));
                     }
                 }
                 if (!HeadReaded)
                 {
-                    GetLCUT = GetDecimal(RngHi);
-                    if (ParamDecimal - GetLCUT >= 0)
-                        RngLOx = 1d / Global.ControllerDec[ParamDecimal - GetLCUT];
+                    RngDecimal = GetDecimal(RngHi);
+                    if (ParamDecimal - RngDecimal >= 0)
+                        RngLOx = 1d / Global.ControllerDec[ParamDecimal - RngDecimal];
                     else
-                        RngLOx = Global.ControllerDec[GetLCUT - ParamDecimal];
+                        RngLOx = Global.ControllerDec[RngDecimal - ParamDecimal];
                     RngHi = CutDecimal(ParamDecimal, (Convert.ToDouble(RngHi) * RngLOx));
                 }
             }

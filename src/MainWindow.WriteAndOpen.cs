@@ -26,14 +26,14 @@ namespace BC_Set
                 bool status = true;
                 bool ResultFlag = false;
                 byte SerialProtocol = 0;
-                double temp_OFF2 = 0;
-                double temp_OFF3 = 0;
+                double temp_OFS2 = 0;
+                double temp_OFS3 = 0;
 
-                string[] AddrArray = Global.m_ProgCodeList[NodeIdx].ToString().Split(Global.m_DecimalSeparator.ToCharArray());
+                string[] ProgCode = Global.m_ProgCodeList[NodeIdx].ToString().Split(Global.m_DecimalSeparator.ToCharArray());
 
                 Global.m_ModbusClient.InitialModbus(Global.m_BankNum, Global.m_NodeAddrList[NodeIdx], Global.m_Timeout, "Modbus_RS232", "");
                 string SectionModel = GetTableSection(Global.m_ModelNameList[NodeIdx], "SupportVer");
-                List<string> str = Global.IniFileControl.GetKeys(Environment.CurrentDirectory + "\\ControllerTable.ini", SectionModel, "Parameter");
+                List<string> ParamKeys = Global.IniFileControl.GetKeys(Environment.CurrentDirectory + "\\ControllerTable.ini", SectionModel, "Parameter");
 
                 string ProductPath = Environment.CurrentDirectory + "\\Product.ini";
                 string ControllerStr = Global.IniFileControl.ContentReader("ControllerList", Global.m_ModelNameList[NodeIdx], Global.m_ModelNameList[NodeIdx], ProductPath);
@@ -46,7 +46,7 @@ namespace BC_Set
                     if (!WriteValue(SectionModel, "PVMD", NodeIdx))
                         return false;
                     //先把 SPMD讀出來
-                    TestStr = GetTCParamValStr(Convert.ToInt32(AddrArray[0]), "SPMD", ref ResultFlag, true, Global.m_16BRegister[NodeIdx], NodeIdx);
+                    TestStr = GetTCParamValStr(Convert.ToInt32(ProgCode[0]), "SPMD", ref ResultFlag, true, Global.m_16BRegister[NodeIdx], NodeIdx);
 
                     if (!WriteValue(SectionModel, "IN1", NodeIdx))
                         return false;
@@ -204,44 +204,44 @@ namespace BC_Set
                         return false;
                 }
 
-                for (int i = 4; i < str.Count; i++)
+                for (int i = 4; i < ParamKeys.Count; i++)
                 {
                     bool Writeflag = true;
                     string rangelogstr = "";
-                    string ParamAddr = Global.m_ProgCodeList[NodeIdx].ToString();
+                    string ProgCodeStr = Global.m_ProgCodeList[NodeIdx].ToString();
                     int VersionIdx = Global.m_ProgCodeList[NodeIdx].ToString().LastIndexOf(Global.m_DecimalSeparator) + 1;
                     int VerLength = Global.m_ProgCodeList[NodeIdx].ToString().Length - Global.m_ProgCodeList[NodeIdx].ToString().LastIndexOf(Global.m_DecimalSeparator) - 1;
-                    string strVer = ParamAddr.Substring(VersionIdx, VerLength);
+                    string strVer = ProgCodeStr.Substring(VersionIdx, VerLength);
 
                     if (Global.m_ModelNameList[NodeIdx] == "C82" || Global.m_ModelNameList[NodeIdx] == "C83" || Global.m_ModelNameList[NodeIdx] == "C72" || Global.m_ModelNameList[NodeIdx] == "C42")
                     {
-                        if (str[i] == "RMSP" || str[i] == "RINL" || str[i] == "RINH")
+                        if (ParamKeys[i] == "RMSP" || ParamKeys[i] == "RINL" || ParamKeys[i] == "RINH")
                         {
                             //先取出，判斷後再寫
-                            double temp_OFS1 = Convert.ToDouble(GetTCParamValStr(Convert.ToInt32(AddrArray[0]), "OFS1", ref ResultFlag, true, Global.m_16BRegister[NodeIdx], NodeIdx));
-                            temp_OFF2 = Convert.ToDouble(GetTCParamValStr(Convert.ToInt32(AddrArray[0]), "OFS2", ref ResultFlag, true, Global.m_16BRegister[NodeIdx], NodeIdx));
-                            temp_OFF3 = Convert.ToDouble(GetTCParamValStr(Convert.ToInt32(AddrArray[0]), "OFS3", ref ResultFlag, true, Global.m_16BRegister[NodeIdx], NodeIdx));
+                            double temp_OFS1 = Convert.ToDouble(GetTCParamValStr(Convert.ToInt32(ProgCode[0]), "OFS1", ref ResultFlag, true, Global.m_16BRegister[NodeIdx], NodeIdx));
+                            temp_OFS2 = Convert.ToDouble(GetTCParamValStr(Convert.ToInt32(ProgCode[0]), "OFS2", ref ResultFlag, true, Global.m_16BRegister[NodeIdx], NodeIdx));
+                            temp_OFS3 = Convert.ToDouble(GetTCParamValStr(Convert.ToInt32(ProgCode[0]), "OFS3", ref ResultFlag, true, Global.m_16BRegister[NodeIdx], NodeIdx));
                             
-                            if (temp_OFS1 == 0 || temp_OFF2 == 0 || temp_OFF3 == 0)
+                            if (temp_OFS1 == 0 || temp_OFS2 == 0 || temp_OFS3 == 0)
                                 continue;//不用寫
                         }
                     }
                     if (Global.m_ModelNameList[NodeIdx] == "2500" || Global.m_ModelNameList[NodeIdx] == "4300" || Global.m_ModelNameList[NodeIdx] == "8300" || Global.m_ModelNameList[NodeIdx] == "9300")
                     {
-                        if (str[i] == "SP1")
+                        if (ParamKeys[i] == "SP1")
                         {
-                            string temp_Val = GetTCParamValStr(Convert.ToInt32(AddrArray[0]), "SPMD", ref ResultFlag, true, Global.m_16BRegister[NodeIdx], NodeIdx);
+                            string temp_Val = GetTCParamValStr(Convert.ToInt32(ProgCode[0]), "SPMD", ref ResultFlag, true, Global.m_16BRegister[NodeIdx], NodeIdx);
                             if (temp_Val == "4")//開迴路狀態不能寫入
                                 continue;
                         }
                     }
 
-                    if (CheckParameterCanWrite(Global.m_ModelNameList[NodeIdx], str[i], strVer))
+                    if (CheckParameterCanWrite(Global.m_ModelNameList[NodeIdx], ParamKeys[i], strVer))
                     {
-                        StringarrayADDR = Global.IniFileControl.ContentReader(SectionModel, str[i], "", Environment.CurrentDirectory + "\\ControllerTable.ini").Split(';');
+                        StringarrayADDR = Global.IniFileControl.ContentReader(SectionModel, ParamKeys[i], "", Environment.CurrentDirectory + "\\ControllerTable.ini").Split(';');
 
                         //當MV1，MV2，MV3不允許設定時，改成顯示
-                        if (str[i] == "MV1" || str[i] == "MV2" || str[i] == "MV3" || str[i] == "MV1 66" || str[i] == "MV2 67")
+                        if (ParamKeys[i] == "MV1" || ParamKeys[i] == "MV2" || ParamKeys[i] == "MV3" || ParamKeys[i] == "MV1 66" || ParamKeys[i] == "MV2 67")
                         {
                             if (Global.m_ControllerStatus[NodeIdx] == "Manual control")
                                 StringarrayADDR[5] = "";
@@ -249,38 +249,38 @@ namespace BC_Set
 
                         if (StringarrayADDR[5].IndexOf("R") == -1 && StringarrayADDR[5].IndexOf("X") == -1)
                         {
-                            if (Global.m_MainWindow.Unlock(Convert.ToInt32(AddrArray[0]), true, str[i], Global.m_ControllerStatus[NodeIdx], Global.m_16BRegister[NodeIdx], NodeIdx))
+                            if (Global.m_MainWindow.Unlock(Convert.ToInt32(ProgCode[0]), true, ParamKeys[i], Global.m_ControllerStatus[NodeIdx], Global.m_16BRegister[NodeIdx], NodeIdx))
                             {
-                                string ValueStr = GetTCParamValStr(Convert.ToInt32(AddrArray[0]), str[i], ref ResultFlag, true, Global.m_16BRegister[NodeIdx], NodeIdx);
+                                string ValueStr = GetTCParamValStr(Convert.ToInt32(ProgCode[0]), ParamKeys[i], ref ResultFlag, true, Global.m_16BRegister[NodeIdx], NodeIdx);
 
                                 //檢查將被寫入的數值是否合法
                                 if (StringarrayADDR[4].IndexOf("E") != -1)
                                 {
                                     string MaxValueStr="", MinValueStr="";
-                                    if (ExtractParamRanges(Convert.ToInt32(AddrArray[0]), str[i], ref MaxValueStr, ref MinValueStr, true, Global.m_16BRegister[NodeIdx], NodeIdx))
-                                        rangelogstr = CheckValueRule(Convert.ToInt32(AddrArray[0]), str[i], ValueStr, MaxValueStr, MinValueStr);
+                                    if (ExtractParamRanges(Convert.ToInt32(ProgCode[0]), ParamKeys[i], ref MaxValueStr, ref MinValueStr, true, Global.m_16BRegister[NodeIdx], NodeIdx))
+                                        rangelogstr = CheckValueRule(Convert.ToInt32(ProgCode[0]), ParamKeys[i], ValueStr, MaxValueStr, MinValueStr);
                                     if (rangelogstr != "")
                                         Writeflag = false;
                                 }
                                 else
                                 {
-                                    List<string> ForEachCondition = Global.IniFileControl.GetKeys(Environment.CurrentDirectory + "\\ControllerTable.ini", StringarrayADDR[3], "Item");
+                                    List<string> ItemList = Global.IniFileControl.GetKeys(Environment.CurrentDirectory + "\\ControllerTable.ini", StringarrayADDR[3], "Item");
 
-                                    if (Convert.ToInt32(ValueStr) >= ForEachCondition.Count)
+                                    if (Convert.ToInt32(ValueStr) >= ItemList.Count)
                                         Writeflag = false;
                                 }
                        
                                 
                                 if (Writeflag)
                                 {
-                                    if (!WriteValue(SectionModel, str[i], NodeIdx))
+                                    if (!WriteValue(SectionModel, ParamKeys[i], NodeIdx))
                                         return false;
 
-                                    double Percentage = (double)(i - 4) / (str.Count - 4) * 100;
+                                    double Percentage = (double)(i - 4) / (ParamKeys.Count - 4) * 100;
 
                                     if (Global.m_ModelNameList[NodeIdx] == "L41")
                                     {
-                                        if (Convert.ToInt32(AddrArray[0]) == 36)
+                                        if (Convert.ToInt32(ProgCode[0]) == 36)
                                             Global.m_MessageWindow.MessageContent.Dispatcher.Invoke(new Action<DependencyProperty, object>(Global.m_MessageWindow.MessageContent.SetValue), System.Windows.Threading.DispatcherPriority.Background, ContentControl.ContentProperty, Properties.Resources.PleaseWaitAMoment + "\n" + Properties.Resources.WriteData + ":" + Properties.Resources.Addr_ + Global.m_NodeAddrList[NodeIdx] + "[HLM]]... " + Percentage.ToString("f0") + " % ");
                                         else
                                             Global.m_MessageWindow.MessageContent.Dispatcher.Invoke(new Action<DependencyProperty, object>(Global.m_MessageWindow.MessageContent.SetValue), System.Windows.Threading.DispatcherPriority.Background, ContentControl.ContentProperty, Properties.Resources.PleaseWaitAMoment + "\n" + Properties.Resources.WriteData + ":" + Properties.Resources.Addr_ + Global.m_NodeAddrList[NodeIdx] + "[" + ControllerStr + "]... " + Percentage.ToString("f0") + " % ");
@@ -397,10 +397,10 @@ namespace BC_Set
                     byte Reg_Parity = 0;
                     byte Reg_Stopbit = 0;
                     byte Reg_16B = 0;
-                    byte Reg_P1576 = 0;
-                    byte Reg_Prog = 0;
-                    byte Reg_P1776 = 0;
-                    byte Reg_S21Prog = 0;
+                    byte Reg_Prog71Lo = 0;
+                    byte Reg_ProgHi = 0;
+                    byte Reg_ProgLo = 0;
+                    byte Reg_Prog71Hi = 0;
                     double LocalModel = 0;//儲存的控制器機種
                     string LocalModelName = "";//儲存的控制器機種名稱
 
@@ -456,15 +456,15 @@ namespace BC_Set
                             StringarrayADDR = Global.IniFileControl.ContentReader(SectionModel, "PROG 71", "", Environment.CurrentDirectory + "\\ControllerTable.ini").Split(';');
                             if (StringarrayADDR[0] != "")
                             {
-                                Reg_S21Prog = Global.m_ReadDataBufferList[Index][(Convert.ToInt32(StringarrayADDR[0])) * 2];
-                                Reg_P1576 = Global.m_ReadDataBufferList[Index][(Convert.ToInt32(StringarrayADDR[0])) * 2 + 1];
+                                Reg_Prog71Hi = Global.m_ReadDataBufferList[Index][(Convert.ToInt32(StringarrayADDR[0])) * 2];
+                                Reg_Prog71Lo = Global.m_ReadDataBufferList[Index][(Convert.ToInt32(StringarrayADDR[0])) * 2 + 1];
                             }
 
                             StringarrayADDR = Global.IniFileControl.ContentReader(SectionModel, "PROG", "", Environment.CurrentDirectory + "\\ControllerTable.ini").Split(';');
                             if (StringarrayADDR[0] != "")
                             {
-                                Reg_Prog = Global.m_ReadDataBufferList[Index][(Convert.ToInt32(StringarrayADDR[0])) * 2];
-                                Reg_P1776 = Global.m_ReadDataBufferList[Index][(Convert.ToInt32(StringarrayADDR[0])) * 2 + 1];
+                                Reg_ProgHi = Global.m_ReadDataBufferList[Index][(Convert.ToInt32(StringarrayADDR[0])) * 2];
+                                Reg_ProgLo = Global.m_ReadDataBufferList[Index][(Convert.ToInt32(StringarrayADDR[0])) * 2 + 1];
                             }
 
                             Array.Copy(ModbusBuffer, Global.m_ReadDataBufferList[Index], ModbusBuffer.Length);
@@ -493,37 +493,37 @@ namespace BC_Set
                             StringarrayADDR = Global.IniFileControl.ContentReader(SectionModel, "PROG 71", "", Environment.CurrentDirectory + "\\ControllerTable.ini").Split(';');
                             if (StringarrayADDR[0] != "")
                             {
-                                Global.m_ReadDataBufferList[Index][(Convert.ToInt32(StringarrayADDR[0])) * 2] = Reg_S21Prog;
-                                Global.m_ReadDataBufferList[Index][(Convert.ToInt32(StringarrayADDR[0])) * 2 + 1] = Reg_P1576;
+                                Global.m_ReadDataBufferList[Index][(Convert.ToInt32(StringarrayADDR[0])) * 2] = Reg_Prog71Hi;
+                                Global.m_ReadDataBufferList[Index][(Convert.ToInt32(StringarrayADDR[0])) * 2 + 1] = Reg_Prog71Lo;
                             }
 
                             StringarrayADDR = Global.IniFileControl.ContentReader(SectionModel, "PROG", "", Environment.CurrentDirectory + "\\ControllerTable.ini").Split(';');
                             if (StringarrayADDR[0] != "")
                             {
-                                Global.m_ReadDataBufferList[Index][(Convert.ToInt32(StringarrayADDR[0])) * 2] = Reg_Prog;
-                                Global.m_ReadDataBufferList[Index][(Convert.ToInt32(StringarrayADDR[0])) * 2 + 1] = Reg_P1776;
+                                Global.m_ReadDataBufferList[Index][(Convert.ToInt32(StringarrayADDR[0])) * 2] = Reg_ProgHi;
+                                Global.m_ReadDataBufferList[Index][(Convert.ToInt32(StringarrayADDR[0])) * 2 + 1] = Reg_ProgLo;
                             }
 
                             StringarrayADDR = Global.IniFileControl.ContentReader(SectionModel, "OFS1", "", Environment.CurrentDirectory + "\\ControllerTable.ini").Split(';');
                             if(StringarrayADDR[0]!="")
                             {
                                 Reg_16B = ModbusBuffer[Convert.ToInt32(StringarrayADDR[0]) * 2 + 1];//偵測判斷是否為16B機種
-                                Global.m_16BRegister[Index] = (int)Reg_16B;
+                                Global.m_16BRegister[Index] = Reg_16B;
                             }
                         }     
                         //由於未經禁止顯示判斷，因此採用此變數處理掉禁止判斷
                         Global.m_UseLocalParameter = true;
                         string CurrentSection = GetTableSection(Global.m_ModelNameList[ControllerTab.SelectedIndex], "SupportVer");
-                        List<string> str = Global.IniFileControl.GetKeys(Environment.CurrentDirectory + "\\ControllerTable.ini", CurrentSection, "Parameter");
+                        List<string> ParamKeys = Global.IniFileControl.GetKeys(Environment.CurrentDirectory + "\\ControllerTable.ini", CurrentSection, "Parameter");
 
                         Global.m_ParameterContentList.Clear();
 
                         bool ResultFlag = false;
-                        string[] AddrArray = Global.m_ProgCodeList[ControllerTab.SelectedIndex].ToString().Split(Global.m_DecimalSeparator.ToCharArray());
+                        string[] ProgCode = Global.m_ProgCodeList[ControllerTab.SelectedIndex].ToString().Split(Global.m_DecimalSeparator.ToCharArray());
 
-                        for (int i = 4; i < str.Count; i++)
+                        for (int i = 4; i < ParamKeys.Count; i++)
                         {
-                            string TempDataStr = GetTCParamValStr(Convert.ToInt32(AddrArray[0]), str[i], ref ResultFlag, true, Global.m_16BRegister[ControllerTab.SelectedIndex], ControllerTab.SelectedIndex);//讀取參數
+                            string TempDataStr = GetTCParamValStr(Convert.ToInt32(ProgCode[0]), ParamKeys[i], ref ResultFlag, true, Global.m_16BRegister[ControllerTab.SelectedIndex], ControllerTab.SelectedIndex);//讀取參數
                             Global.m_ParameterContentList.Add(TempDataStr);
                         }
                         Global.m_UseLocalParameter = false;
