@@ -21,19 +21,19 @@ namespace BC_Set
 			{
 				return;
 			}
-			String[] PackData = Global.m_ProgCodeList[ControllerTab.SelectedIndex].ToString().Split(Global.m_DecimalSeparator.ToCharArray());
-			double val = 0;
+			String[] ProgCode = Global.m_ProgCodeList[ControllerTab.SelectedIndex].ToString().Split(Global.m_DecimalSeparator.ToCharArray());
+			double RegisterVal = 0;
 			if (VisualTreeHelper.GetChildrenCount(e.EditingElement as DependencyObject) > 0)
 			{
-				double result = 0;
-				bool wb = false;
-				bool bHex = false;
-				bool mBox = false;
+				double SetVal = 0;
+				bool WriteSuccess = false;
+				bool ConnectSuccess = false;
+				bool IsTextBox = false;
 				string ruleVal = "";
 				string ucalc_val = "";
 				string realVal = "";
-				object myElement = (object)VisualTreeHelper.GetChild(e.EditingElement as DependencyObject, 0);
-				DataGrid get = (DataGrid)sender;
+				object myElement = VisualTreeHelper.GetChild(e.EditingElement as DependencyObject, 0);
+				DataGrid dataGrid = (DataGrid)sender;
 				if (VisualTreeHelper.GetChildrenCount(myElement as DependencyObject) > 0)
 				{
 					ContentPresenter cp = VisualTreeHelper.GetChild(myElement as DependencyObject, 0) as ContentPresenter;
@@ -46,7 +46,7 @@ namespace BC_Set
 							{
 								tb.Text = m_OldData.DataValue.ToString();
 								ClearOldData();
-								get.CommitEdit(DataGridEditingUnit.Cell, true);
+								dataGrid.CommitEdit(DataGridEditingUnit.Cell, true);
 								return;
 							}
 							double num = double.Parse(tb.Text);
@@ -68,7 +68,7 @@ namespace BC_Set
 							}
 							tb.Undo();
 						}
-						mBox = true;
+						IsTextBox = true;
 					}
 					else
 					{
@@ -77,14 +77,13 @@ namespace BC_Set
 						{
 							try
 							{
-								TabItem item = ControllerTab.Items[ControllerTab.SelectedIndex] as TabItem;
-								string[] array = Global.IniFileControl.ContentReader(GetTableSection(Global.m_ModelNameList[ControllerTab.SelectedIndex], "SupportVer"), m_SelectItem.ParamName, "", Environment.CurrentDirectory + "\\ControllerTable.ini").Split(';');
-								int num2 = ComboboxToVar(array[3], cb.SelectedIndex, m_SelectItem.ParamName, cb);
-								ucalc_val = num2.ToString();
+								string[] ParamSpec = Global.IniFileControl.ContentReader(GetTableSection(Global.m_ModelNameList[ControllerTab.SelectedIndex], "SupportVer"), m_SelectItem.ParamName, "", Environment.CurrentDirectory + "\\ControllerTable.ini").Split(';');
+								int ListValue = ComboboxToVar(ParamSpec[3], cb.SelectedIndex, m_SelectItem.ParamName, cb);
+								ucalc_val = ListValue.ToString();
 								if (m_OldData.DataValue != null && ucalc_val == Global.m_ParameterContentList[m_OldData.ParameterListIdx])
 								{
 									ClearOldData();
-									get.CommitEdit(DataGridEditingUnit.Cell, true);
+									dataGrid.CommitEdit(DataGridEditingUnit.Cell, true);
 									return;
 								}
 								realVal = cb.Text;
@@ -93,30 +92,30 @@ namespace BC_Set
 							{
 								MessageBox.Show(BC_Set.Properties.Resources.InvalidContent, BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
 								ClearOldData();
-								get.CommitEdit(DataGridEditingUnit.Cell, true);
+								dataGrid.CommitEdit(DataGridEditingUnit.Cell, true);
 							}
 						}
 					}
 					try
 					{
-						if (Global.m_MainWindow.ParamRuleCheck(Convert.ToInt32(PackData[0]), ControllerTab.SelectedIndex, Global.m_16BRegister[ControllerTab.SelectedIndex], m_SelectItem.ParamName, ucalc_val, m_SelectItem.DataType.ToString(), ResetSocket: true))
+						if (Global.m_MainWindow.ParamRuleCheck(Convert.ToInt32(ProgCode[0]), ControllerTab.SelectedIndex, Global.m_16BRegister[ControllerTab.SelectedIndex], m_SelectItem.ParamName, ucalc_val, m_SelectItem.DataType.ToString(), ResetSocket: true))
 						{
-							double maxb = 0.0;
-							double minb = 0.0;
-							bool checknptw = false;
-							int rIdx = 0;
-							int pIdx = 0;
-							ushort orData = 0;
-							uint bw2w = 0u;
-							byte b = 0;
-							byte b2 = 0;
-							byte b3 = 0;
-							byte b5 = 0;
-							if (GetTCParam(Convert.ToInt32(PackData[0]), m_SelectItem.ParamName, ref rIdx, ref pIdx, ref maxb, ref minb, CheckVer: false, checknptw, Is_WriteData: false, Global.m_16BRegister[ControllerTab.SelectedIndex], ControllerTab.SelectedIndex))
+							double EngHi = 0.0;
+							double EngLo = 0.0;
+							bool resetSocket = false;
+							int RegAddr = 0;
+							int Dec = 0;
+							ushort sVal = 0;
+							uint dVal = 0u;
+							byte OldByte0 = 0;
+							byte OldByte1 = 0;
+							byte OldByte2 = 0;
+							byte OldByte3 = 0;
+							if (GetTCParam(Convert.ToInt32(ProgCode[0]), m_SelectItem.ParamName, ref RegAddr, ref Dec, ref EngHi, ref EngLo, CheckVer: false, resetSocket, Is_WriteData: false, Global.m_16BRegister[ControllerTab.SelectedIndex], ControllerTab.SelectedIndex))
 							{
-								if (Convert.ToInt32(PackData[0]) == 52 || Convert.ToInt32(PackData[0]) == 53)
+								if (Convert.ToInt32(ProgCode[0]) == 52 || Convert.ToInt32(ProgCode[0]) == 53)
 								{
-									switch (rIdx)
+									switch (RegAddr)
 									{
 										case 22:
 										case 24:
@@ -151,50 +150,50 @@ namespace BC_Set
 										case 160:
 										case 162:
 											{
-												bw2w = FloatToMbs(Convert.ToInt32(PackData[0]), Convert.ToDouble(ucalc_val), pIdx, Global.m_16BRegister[ControllerTab.SelectedIndex]);
-												b = Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][Convert.ToInt32(m_SelectItem.RegAddr) * 2];
-												b2 = Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][Convert.ToInt32(m_SelectItem.RegAddr) * 2 + 1];
-												b3 = Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][Convert.ToInt32(m_SelectItem.RegAddr) * 2 + 2];
-												b5 = Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][Convert.ToInt32(m_SelectItem.RegAddr) * 2 + 3];
-												ushort num11 = HIWORD(bw2w);
-												ushort num12 = LOWORD(bw2w);
-												Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][Convert.ToInt32(m_SelectItem.RegAddr) * 2] = HIBYTE(num11);
-												Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][Convert.ToInt32(m_SelectItem.RegAddr) * 2 + 1] = LOBYTE(num11);
-												Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][Convert.ToInt32(m_SelectItem.RegAddr) * 2 + 2] = HIBYTE(num12);
-												Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][Convert.ToInt32(m_SelectItem.RegAddr) * 2 + 3] = LOBYTE(num12);
+												dVal = FloatToMbs(Convert.ToInt32(ProgCode[0]), Convert.ToDouble(ucalc_val), Dec, Global.m_16BRegister[ControllerTab.SelectedIndex]);
+												OldByte0 = Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][m_SelectItem.RegAddr * 2];
+												OldByte1 = Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][m_SelectItem.RegAddr * 2 + 1];
+												OldByte2 = Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][m_SelectItem.RegAddr * 2 + 2];
+												OldByte3 = Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][m_SelectItem.RegAddr * 2 + 3];
+												ushort HiWord = HIWORD(dVal);
+												ushort LoWord = LOWORD(dVal);
+												Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][m_SelectItem.RegAddr * 2] = HIBYTE(HiWord);
+												Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][m_SelectItem.RegAddr * 2 + 1] = LOBYTE(HiWord);
+												Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][m_SelectItem.RegAddr * 2 + 2] = HIBYTE(LoWord);
+												Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][m_SelectItem.RegAddr * 2 + 3] = LOBYTE(LoWord);
 												break;
 											}
 										default:
 											{
-												orData = FloatToMbs(Convert.ToInt32(PackData[0]), minb, Convert.ToDouble(ucalc_val), pIdx, Global.m_16BRegister[ControllerTab.SelectedIndex]);
-												b = Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][Convert.ToInt32(m_SelectItem.RegAddr) * 2];
-												b2 = Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][Convert.ToInt32(m_SelectItem.RegAddr) * 2 + 1];
-												Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][Convert.ToInt32(m_SelectItem.RegAddr) * 2] = HIBYTE(orData);
-												Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][Convert.ToInt32(m_SelectItem.RegAddr) * 2 + 1] = LOBYTE(orData);
+												sVal = FloatToMbs(Convert.ToInt32(ProgCode[0]), EngLo, Convert.ToDouble(ucalc_val), Dec, Global.m_16BRegister[ControllerTab.SelectedIndex]);
+												OldByte0 = Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][m_SelectItem.RegAddr * 2];
+												OldByte1 = Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][m_SelectItem.RegAddr * 2 + 1];
+												Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][m_SelectItem.RegAddr * 2] = HIBYTE(sVal);
+												Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][m_SelectItem.RegAddr * 2 + 1] = LOBYTE(sVal);
 												break;
 											}
 									}
 								}
 								else
 								{
-									orData = FloatToMbs(Convert.ToInt32(PackData[0]), minb, Convert.ToDouble(ucalc_val), pIdx, Global.m_16BRegister[ControllerTab.SelectedIndex]);
-									b = Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][Convert.ToInt32(m_SelectItem.RegAddr) * 2];
-									b2 = Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][Convert.ToInt32(m_SelectItem.RegAddr) * 2 + 1];
-									Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][Convert.ToInt32(m_SelectItem.RegAddr) * 2] = HIBYTE(orData);
-									Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][Convert.ToInt32(m_SelectItem.RegAddr) * 2 + 1] = LOBYTE(orData);
+									sVal = FloatToMbs(Convert.ToInt32(ProgCode[0]), EngLo, Convert.ToDouble(ucalc_val), Dec, Global.m_16BRegister[ControllerTab.SelectedIndex]);
+									OldByte0 = Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][m_SelectItem.RegAddr * 2];
+									OldByte1 = Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][m_SelectItem.RegAddr * 2 + 1];
+									Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][m_SelectItem.RegAddr * 2] = HIBYTE(sVal);
+									Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][m_SelectItem.RegAddr * 2 + 1] = LOBYTE(sVal);
 								}
 							}
-							if (Global.m_MainWindow.ErrorCheck(Convert.ToInt32(PackData[0]), Global.m_16BRegister[ControllerTab.SelectedIndex], ControllerTab.SelectedIndex))
+							if (Global.m_MainWindow.ErrorCheck(Convert.ToInt32(ProgCode[0]), Global.m_16BRegister[ControllerTab.SelectedIndex], ControllerTab.SelectedIndex))
 							{
-								double num4;
+								double ModelCode;
 								if (Global.m_ModelNameList[ControllerTab.SelectedIndex] != "NC200" && m_SelectItem.ParamName != "LOCK" && m_SelectItem.ParamName != "PASS" && m_SelectItem.ParamName != "CODE")
 								{
-									if (!Global.m_MainWindow.Unlock(Convert.ToInt32(PackData[0]), ResetSocket: true, m_SelectItem.ParamName, Global.m_ControllerStatus[ControllerTab.SelectedIndex], Global.m_16BRegister[ControllerTab.SelectedIndex], ControllerTab.SelectedIndex))
+									if (!Global.m_MainWindow.Unlock(Convert.ToInt32(ProgCode[0]), ResetSocket: true, m_SelectItem.ParamName, Global.m_ControllerStatus[ControllerTab.SelectedIndex], Global.m_16BRegister[ControllerTab.SelectedIndex], ControllerTab.SelectedIndex))
 									{
 										string[] arrResource = BC_Set.Properties.Resources.TheTargetDevice___.Split('^');
 										MessageBox.Show((ControllerTab.SelectedItem as TabItem).Header?.ToString() + arrResource[1], BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
 
-										if (mBox)
+										if (IsTextBox)
 										{
 											int idx2 = ((sender as DataGrid).ItemsSource as ObservableCollection<Global.ControllerData>).IndexOf(m_SelectItem);
 											ObservableCollection<Global.ControllerData> itemsSource2 = (sender as DataGrid).ItemsSource as ObservableCollection<Global.ControllerData>;
@@ -217,59 +216,58 @@ namespace BC_Set
 											}
 										}
 										ClearOldData();
-										get.CommitEdit(DataGridEditingUnit.Cell, true);
+										dataGrid.CommitEdit(DataGridEditingUnit.Cell, true);
 										return;
 									}
 								}
-								num4 = GetControllerModel(Global.m_NodeAddrList[ControllerTab.SelectedIndex], ResetSocket: true, ControllerTab.SelectedIndex, true);
-								if (num4 < 0.0)
+								ModelCode = GetControllerModel(Global.m_NodeAddrList[ControllerTab.SelectedIndex], ResetSocket: true, ControllerTab.SelectedIndex, true);
+								if (ModelCode < 0.0)
 								{
-									if (num4 == -1.0)
+									if (ModelCode == -1.0)
 									{
 										MessageBox.Show(BC_Set.Properties.Resources.NoResponseFromDevice___, BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
 									}
-									else if ( num4 == - 2.0 )
+									else if ( ModelCode == - 2.0 )
 									{
 										MessageBox.Show(BC_Set.Properties.Resources.Node +
 											Global.m_NodeAddrList[ControllerTab.SelectedIndex] + ": " +
 											BC_Set.Properties.Resources.TheConfigurationCorresponding___, BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
 									}
 									ClearOldData();
-									get.CommitEdit(DataGridEditingUnit.Cell, true);
+									dataGrid.CommitEdit(DataGridEditingUnit.Cell, true);
 									return;
 								}
-								if (Convert.ToInt32(num4.ToString().Split(Global.m_DecimalSeparator.ToCharArray())[0]) != Convert.ToInt32(PackData[0]))
+								if (Convert.ToInt32(ModelCode.ToString().Split(Global.m_DecimalSeparator.ToCharArray())[0]) != Convert.ToInt32(ProgCode[0]))
 								{
 									MessageBox.Show(BC_Set.Properties.Resources.Node
 										+ Global.m_NodeAddrList[ControllerTab.SelectedIndex] + ": "
 										+ BC_Set.Properties.Resources.TheConfigurationCorresponding___, BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
 									ClearOldData();
-									get.CommitEdit(DataGridEditingUnit.Cell, true);
+									dataGrid.CommitEdit(DataGridEditingUnit.Cell, true);
 									return;
 								}
-								if (Convert.ToInt32(PackData[0]) == 22 || Convert.ToInt32(PackData[0]) == 23 ||
-									Convert.ToInt32(PackData[0]) == 42 || Convert.ToInt32(PackData[0]) == 44 ||
-									Convert.ToInt32(PackData[0]) == 62 || Convert.ToInt32(PackData[0]) == 72 ||
-									Convert.ToInt32(PackData[0]) == 73 || Convert.ToInt32(PackData[0]) == 82 ||
-									Convert.ToInt32(PackData[0]) == 83 || Convert.ToInt32(PackData[0]) == 84 ||
-									Convert.ToInt32(PackData[0]) == 85)
+								if (Convert.ToInt32(ProgCode[0]) == 22 || Convert.ToInt32(ProgCode[0]) == 23 ||
+									Convert.ToInt32(ProgCode[0]) == 42 || Convert.ToInt32(ProgCode[0]) == 44 ||
+									Convert.ToInt32(ProgCode[0]) == 62 || Convert.ToInt32(ProgCode[0]) == 72 ||
+									Convert.ToInt32(ProgCode[0]) == 73 || Convert.ToInt32(ProgCode[0]) == 82 ||
+									Convert.ToInt32(ProgCode[0]) == 83 || Convert.ToInt32(ProgCode[0]) == 84 ||
+									Convert.ToInt32(ProgCode[0]) == 85)
 								{
-									if (GetTCParamVal(Convert.ToInt32(PackData[0]), "OFS1", ref val, ResetSocket: true, CheckVer: true, 0, ControllerTab.SelectedIndex))
+									if (GetTCParamVal(Convert.ToInt32(ProgCode[0]), "OFS1", ref RegisterVal, ResetSocket: true, CheckVer: true, 0, ControllerTab.SelectedIndex))
 									{
-										Global.m_16BRegister[ControllerTab.SelectedIndex] = (int)val;
+										Global.m_16BRegister[ControllerTab.SelectedIndex] = (int)RegisterVal;
 									}
 								}
 								Global.m_UseLocalParameter = true;
-								if (!mBox)
+								if (!IsTextBox)
 								{
-									TabItem item2 = ControllerTab.Items[ControllerTab.SelectedIndex] as TabItem;
-									string[] array2 = Global.IniFileControl.ContentReader(GetTableSection(Global.m_ModelNameList[ControllerTab.SelectedIndex], "SupportVer"), m_SelectItem.ParamName, "", Environment.CurrentDirectory + "\\ControllerTable.ini").Split(';');
-									if (array2[3] == "Sel_O1FT" || array2[3] == "Sel_O1FT_P41")
+									string[] ParamSpec = Global.IniFileControl.ContentReader(GetTableSection(Global.m_ModelNameList[ControllerTab.SelectedIndex], "SupportVer"), m_SelectItem.ParamName, "", Environment.CurrentDirectory + "\\ControllerTable.ini").Split(';');
+									if (ParamSpec[3] == "Sel_O1FT" || ParamSpec[3] == "Sel_O1FT_P41")
 									{
-										switch (Convert.ToInt32(PackData[0]))
+										switch (Convert.ToInt32(ProgCode[0]))
 										{
 											default:
-												result = ((m_SelectItem.DataValue.ToString() == "ON") ? 1.0 : 0.9);
+												SetVal = ((m_SelectItem.DataValue.ToString() == "ON") ? 1.0 : 0.9);
 												break;
 											case 22:
 											case 23:
@@ -284,59 +282,59 @@ namespace BC_Set
 											case 83:
 											case 84:
 											case 85:
-												result = ((m_SelectItem.DataValue.ToString() == "ON") ? 0.1 : 0.0);
+												SetVal = ((m_SelectItem.DataValue.ToString() == "ON") ? 0.1 : 0.0);
 												break;
 										}
-										wb = Global.m_MainWindow.SetTCParamVal(result, Convert.ToInt32(PackData[0]), m_SelectItem.ParamName, ResetSocket: true, Global.m_16BRegister[ControllerTab.SelectedIndex], ControllerTab.SelectedIndex, "");
+										WriteSuccess = Global.m_MainWindow.SetTCParamVal(SetVal, Convert.ToInt32(ProgCode[0]), m_SelectItem.ParamName, ResetSocket: true, Global.m_16BRegister[ControllerTab.SelectedIndex], ControllerTab.SelectedIndex, "");
 									}
 									else
 									{
-										List<string> list = Global.IniFileControl.GetKeys(Environment.CurrentDirectory + "\\ControllerTable.ini", array2[3], "Item");
-										if (Convert.ToInt32(PackData[0]) == 82 || Convert.ToInt32(PackData[0]) == 83 || Convert.ToInt32(PackData[0]) == 72 || Convert.ToInt32(PackData[0]) == 42)
+										List<string> ItemList = Global.IniFileControl.GetKeys(Environment.CurrentDirectory + "\\ControllerTable.ini", ParamSpec[3], "Item");
+										if (Convert.ToInt32(ProgCode[0]) == 82 || Convert.ToInt32(ProgCode[0]) == 83 || Convert.ToInt32(ProgCode[0]) == 72 || Convert.ToInt32(ProgCode[0]) == 42)
 										{
 											if (m_SelectItem.ParamName == "E1FN" || m_SelectItem.ParamName == "E2FN")
 											{
-												if (Convert.ToInt32(PackData[1]) < 21)
+												if (Convert.ToInt32(ProgCode[1]) < 21)
 												{
-													list.RemoveAt(15);
+													ItemList.RemoveAt(15);
 												}
 											}
-											else if ((m_SelectItem.ParamName == "E3FN" || m_SelectItem.ParamName == "E4FN" || m_SelectItem.ParamName == "E5FN" || m_SelectItem.ParamName == "E6FN") && Convert.ToInt32(PackData[1]) < 21)
+											else if ((m_SelectItem.ParamName == "E3FN" || m_SelectItem.ParamName == "E4FN" || m_SelectItem.ParamName == "E5FN" || m_SelectItem.ParamName == "E6FN") && Convert.ToInt32(ProgCode[1]) < 21)
 											{
-												list.RemoveAt(14);
+												ItemList.RemoveAt(14);
 											}
-											if (m_SelectItem.ParamName == "OFS1" && Convert.ToInt32(PackData[1]) >= 21)
+											if (m_SelectItem.ParamName == "OFS1" && Convert.ToInt32(ProgCode[1]) >= 21)
 											{
-												list.Add("2  S16B");
+												ItemList.Add("2  S16B");
 											}
 										}
-										if (Convert.ToInt32(PackData[0]) == 44 || Convert.ToInt32(PackData[0]) == 73 || Convert.ToInt32(PackData[0]) == 84 || Convert.ToInt32(PackData[0]) == 85)
+										if (Convert.ToInt32(ProgCode[0]) == 44 || Convert.ToInt32(ProgCode[0]) == 73 || Convert.ToInt32(ProgCode[0]) == 84 || Convert.ToInt32(ProgCode[0]) == 85)
 										{
-											if (m_SelectItem.ParamName == "OFS1" && Convert.ToInt32(PackData[1]) >= 21)
+											if (m_SelectItem.ParamName == "OFS1" && Convert.ToInt32(ProgCode[1]) >= 21)
 											{
-												list.Add("2  S16B");
+												ItemList.Add("2  S16B");
 											}
-											if (m_SelectItem.ParamName == "INPT" && Convert.ToInt32(PackData[1]) < 21)
+											if (m_SelectItem.ParamName == "INPT" && Convert.ToInt32(ProgCode[1]) < 21)
 											{
-												list.RemoveAt(21);
+												ItemList.RemoveAt(21);
 											}
 										}
-										if (Convert.ToInt32(PackData[0]) == 53 && (m_SelectItem.ParamName == "DSP1" || m_SelectItem.ParamName == "DSP2"))
+										if (Convert.ToInt32(ProgCode[0]) == 53 && (m_SelectItem.ParamName == "DSP1" || m_SelectItem.ParamName == "DSP2"))
 										{
 											ComboBox cb3 = cp.Content as ComboBox;
-											list.Clear();
-											list = cb3.Items.Cast<String>().ToList();
+											ItemList.Clear();
+											ItemList = cb3.Items.Cast<String>().ToList();
 										}
-										for (int i = 0; i < list.Count; i++)
+										for (int i = 0; i < ItemList.Count; i++)
 										{
-											String[] array3 = list[i].Split('=');
-											if (m_SelectItem.DataValue.ToString() != array3[0])
+											String[] ItemKey = ItemList[i].Split('=');
+											if (m_SelectItem.DataValue.ToString() != ItemKey[0])
 											{
 												continue;
 											}
 											if (m_SelectItem.ParamName == "STEP")
 											{
-												ruleVal = Global.m_MainWindow.GetTCParamValStr(Convert.ToInt32(PackData[0]), "PROF", ref bHex, ResetSocket: true, Global.m_16BRegister[ControllerTab.SelectedIndex], ControllerTab.SelectedIndex);
+												ruleVal = Global.m_MainWindow.GetTCParamValStr(Convert.ToInt32(ProgCode[0]), "PROF", ref ConnectSuccess, ResetSocket: true, Global.m_16BRegister[ControllerTab.SelectedIndex], ControllerTab.SelectedIndex);
 												if (Convert.ToDouble(ruleVal) == 0.0)
 												{
 													break;
@@ -393,10 +391,10 @@ namespace BC_Set
 												break;
 											}
 											ComboBox cb4 = cp.Content as ComboBox;
-											wb = Global.m_MainWindow.SetTCParamVal(ComboboxToVar(array2[3], i, m_SelectItem.ParamName, cb4), Convert.ToInt32(PackData[0]), m_SelectItem.ParamName, ResetSocket: true, Global.m_16BRegister[ControllerTab.SelectedIndex], ControllerTab.SelectedIndex, "");
-											if (Convert.ToInt32(PackData[0]) == 2 || Convert.ToInt32(PackData[0]) == 5 || Convert.ToInt32(PackData[0]) == 36)
+											WriteSuccess = Global.m_MainWindow.SetTCParamVal(ComboboxToVar(ParamSpec[3], i, m_SelectItem.ParamName, cb4), Convert.ToInt32(ProgCode[0]), m_SelectItem.ParamName, ResetSocket: true, Global.m_16BRegister[ControllerTab.SelectedIndex], ControllerTab.SelectedIndex, "");
+											if (Convert.ToInt32(ProgCode[0]) == 2 || Convert.ToInt32(ProgCode[0]) == 5 || Convert.ToInt32(ProgCode[0]) == 36)
 											{
-												SetTCParamVal(0.0, Convert.ToInt32(PackData[0]), "CMND", checknptw, Global.m_16BRegister[ControllerTab.SelectedIndex], ControllerTab.SelectedIndex, "");
+												SetTCParamVal(0.0, Convert.ToInt32(ProgCode[0]), "CMND", resetSocket, Global.m_16BRegister[ControllerTab.SelectedIndex], ControllerTab.SelectedIndex, "");
 											}
 											break;
 										}
@@ -408,41 +406,41 @@ namespace BC_Set
 									{
 										if (tb.Text.IndexOf(Global.m_DecimalSeparator) == -1)
 										{
-											result = Convert.ToDouble(tb.Text) * 60.0 / 100.0;
-											wb = Global.m_MainWindow.SetTCParamVal(result, Convert.ToInt32(PackData[0]), m_SelectItem.ParamName, ResetSocket: true, Global.m_16BRegister[ControllerTab.SelectedIndex], ControllerTab.SelectedIndex, tb.Text);
+											SetVal = Convert.ToDouble(tb.Text) * 60.0 / 100.0;
+											WriteSuccess = Global.m_MainWindow.SetTCParamVal(SetVal, Convert.ToInt32(ProgCode[0]), m_SelectItem.ParamName, ResetSocket: true, Global.m_16BRegister[ControllerTab.SelectedIndex], ControllerTab.SelectedIndex, tb.Text);
 										}
 										else
 										{
-											string text = tb.Text.Substring(0, tb.Text.IndexOf(Global.m_DecimalSeparator));
-											string text2 = tb.Text.Substring(tb.Text.IndexOf(Global.m_DecimalSeparator) + 1, tb.Text.Length - tb.Text.IndexOf(Global.m_DecimalSeparator) - 1);
-											if (Convert.ToInt32(PackData[0]) == 37 || Convert.ToInt32(PackData[0]) == 38)
+											string HourText = tb.Text.Substring(0, tb.Text.IndexOf(Global.m_DecimalSeparator));
+											string MinuteText = tb.Text.Substring(tb.Text.IndexOf(Global.m_DecimalSeparator) + 1, tb.Text.Length - tb.Text.IndexOf(Global.m_DecimalSeparator) - 1);
+											if (Convert.ToInt32(ProgCode[0]) == 37 || Convert.ToInt32(ProgCode[0]) == 38)
 											{
-												result = (Convert.ToDouble(text) * 100.0 + Convert.ToDouble(text2)) / 100.0;
+												SetVal = (Convert.ToDouble(HourText) * 100.0 + Convert.ToDouble(MinuteText)) / 100.0;
 											}
 											else
 											{
-												result = (Convert.ToDouble(text) * 60.0 + Convert.ToDouble(text2)) / 100.0;
+												SetVal = (Convert.ToDouble(HourText) * 60.0 + Convert.ToDouble(MinuteText)) / 100.0;
 											}
-											wb = Global.m_MainWindow.SetTCParamVal(result, Convert.ToInt32(PackData[0]), m_SelectItem.ParamName, ResetSocket: true, Global.m_16BRegister[ControllerTab.SelectedIndex], ControllerTab.SelectedIndex, tb.Text);
+											WriteSuccess = Global.m_MainWindow.SetTCParamVal(SetVal, Convert.ToInt32(ProgCode[0]), m_SelectItem.ParamName, ResetSocket: true, Global.m_16BRegister[ControllerTab.SelectedIndex], ControllerTab.SelectedIndex, tb.Text);
 										}
 									}
 									else
 									{
-										wb = Global.m_MainWindow.SetTCParamVal(Convert.ToDouble(tb.Text), Convert.ToInt32(PackData[0]), m_SelectItem.ParamName, ResetSocket: true, Global.m_16BRegister[ControllerTab.SelectedIndex], ControllerTab.SelectedIndex, tb.Text);
+										WriteSuccess = Global.m_MainWindow.SetTCParamVal(Convert.ToDouble(tb.Text), Convert.ToInt32(ProgCode[0]), m_SelectItem.ParamName, ResetSocket: true, Global.m_16BRegister[ControllerTab.SelectedIndex], ControllerTab.SelectedIndex, tb.Text);
 									}
-									if (Convert.ToInt32(PackData[0]) == 2 || Convert.ToInt32(PackData[0]) == 5 || Convert.ToInt32(PackData[0]) == 36)
+									if (Convert.ToInt32(ProgCode[0]) == 2 || Convert.ToInt32(ProgCode[0]) == 5 || Convert.ToInt32(ProgCode[0]) == 36)
 									{
-										SetTCParamVal(0.0, Convert.ToInt32(PackData[0]), "CMND", checknptw, Global.m_16BRegister[ControllerTab.SelectedIndex], ControllerTab.SelectedIndex, "");
+										SetTCParamVal(0.0, Convert.ToInt32(ProgCode[0]), "CMND", resetSocket, Global.m_16BRegister[ControllerTab.SelectedIndex], ControllerTab.SelectedIndex, "");
 									}
 								}
 								Global.m_UseLocalParameter = false;
 								if (!Global.m_IsUpdateData)
 								{
 									Thread.Sleep(10);
-									if (!wb)
+									if (!WriteSuccess)
 									{
-										string[] array4 = BC_Set.Properties.Resources.WriteParameterFail.Split('^');
-										MessageBox.Show(array4[0] + m_SelectItem.ParamName + array4[1], BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
+										string[] MsgParts = BC_Set.Properties.Resources.WriteParameterFail.Split('^');
+										MessageBox.Show(MsgParts[0] + m_SelectItem.ParamName + MsgParts[1], BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
 									}
 									else if (!Global.m_MainWindow.ReadDataFunction(false, true))
 									{
@@ -457,7 +455,7 @@ namespace BC_Set
 							}
 							else
 							{
-								if (mBox)
+								if (IsTextBox)
 								{
 									int idx3 = ((sender as DataGrid).ItemsSource as ObservableCollection<Global.ControllerData>).IndexOf(m_SelectItem);
 									ObservableCollection<Global.ControllerData> itemsSource3 = (sender as DataGrid).ItemsSource as ObservableCollection<Global.ControllerData>;
@@ -479,9 +477,9 @@ namespace BC_Set
 										cb5.SelectedValue = m_OldData.DataValue;
 									}
 								}
-								if (Convert.ToInt32(PackData[0]) == 52 || Convert.ToInt32(PackData[0]) == 53)
+								if (Convert.ToInt32(ProgCode[0]) == 52 || Convert.ToInt32(ProgCode[0]) == 53)
 								{
-									switch (rIdx)
+									switch (RegAddr)
 									{
 										case 22:
 										case 24:
@@ -515,29 +513,29 @@ namespace BC_Set
 										case 158:
 										case 160:
 										case 162:
-											Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][Convert.ToInt32(m_SelectItem.RegAddr) * 2] = b;
-											Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][Convert.ToInt32(m_SelectItem.RegAddr) * 2 + 1] = b2;
-											Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][Convert.ToInt32(m_SelectItem.RegAddr) * 2 + 2] = b3;
-											Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][Convert.ToInt32(m_SelectItem.RegAddr) * 2 + 3] = b5;
+											Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][m_SelectItem.RegAddr * 2] = OldByte0;
+											Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][m_SelectItem.RegAddr * 2 + 1] = OldByte1;
+											Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][m_SelectItem.RegAddr * 2 + 2] = OldByte2;
+											Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][m_SelectItem.RegAddr * 2 + 3] = OldByte3;
 											break;
 										default:
-											Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][Convert.ToInt32(m_SelectItem.RegAddr) * 2] = b;
-											Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][Convert.ToInt32(m_SelectItem.RegAddr) * 2 + 1] = b2;
+											Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][m_SelectItem.RegAddr * 2] = OldByte0;
+											Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][m_SelectItem.RegAddr * 2 + 1] = OldByte1;
 											break;
 									}
 								}
 								else
 								{
-									Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][Convert.ToInt32(m_SelectItem.RegAddr) * 2] = b;
-									Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][Convert.ToInt32(m_SelectItem.RegAddr) * 2 + 1] = b2;
+									Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][m_SelectItem.RegAddr * 2] = OldByte0;
+									Global.m_ReadDataBufferList[ControllerTab.SelectedIndex][m_SelectItem.RegAddr * 2 + 1] = OldByte1;
 								}
 							}
 							ClearOldData();
-							get.CommitEdit(DataGridEditingUnit.Cell, true);
+							dataGrid.CommitEdit(DataGridEditingUnit.Cell, true);
 						}
 						else
 						{
-							if (mBox)
+							if (IsTextBox)
 							{
 								ObservableCollection<Global.ControllerData> itemsSource4 = (sender as DataGrid).ItemsSource as ObservableCollection<Global.ControllerData>;
 								int index2 = itemsSource4.IndexOf(m_SelectItem);
@@ -556,14 +554,14 @@ namespace BC_Set
 								}
 							}
 							ClearOldData();
-							get.CommitEdit(DataGridEditingUnit.Cell, true);
+							dataGrid.CommitEdit(DataGridEditingUnit.Cell, true);
 						}
 					}
 					catch (Exception ex)
 					{
 						MessageBox.Show(ex.Message, BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
 						ClearOldData();
-						get.CommitEdit(DataGridEditingUnit.Cell, true);
+						dataGrid.CommitEdit(DataGridEditingUnit.Cell, true);
 					}
 				}
 			}
