@@ -821,7 +821,7 @@ namespace BC_Set
         {
             string strValue = "";
             string l_strFilename = "";
-            string l_strPath = "";
+            string l_strLinkSection = "";
 
             l_strFilename = System.Environment.CurrentDirectory + "\\ControllerTable.ini";
 
@@ -831,11 +831,11 @@ namespace BC_Set
 
                 if (strValue == "")
                 {
-                    l_strPath = Global.IniFileControl.ContentReader(SectionName, SectionName, "", l_strFilename);
+                    l_strLinkSection = Global.IniFileControl.ContentReader(SectionName, SectionName, "", l_strFilename);
 
-                    if (l_strPath != "")
+                    if (l_strLinkSection != "")
                     {
-                        strValue = Global.IniFileControl.ContentReader(l_strPath, ItemName, "", l_strFilename);
+                        strValue = Global.IniFileControl.ContentReader(l_strLinkSection, ItemName, "", l_strFilename);
                     }
                 }
             }
@@ -846,7 +846,7 @@ namespace BC_Set
         private string GetTableSection(string SectionName, string ItemName)
         {
             string strSection = "";
-            string l_strPath = "";
+            string l_strLinkSection = "";
             string l_strFilename = "";
 
             l_strFilename = System.Environment.CurrentDirectory + "\\ControllerTable.ini";
@@ -857,15 +857,15 @@ namespace BC_Set
 
                 if (strSection == "")
                 {
-                    l_strPath = Global.IniFileControl.ContentReader(SectionName, SectionName, "", l_strFilename);
+                    l_strLinkSection = Global.IniFileControl.ContentReader(SectionName, SectionName, "", l_strFilename);
 
-                    if (l_strPath != "")
+                    if (l_strLinkSection != "")
                     {
-                        strSection = Global.IniFileControl.ContentReader(l_strPath, ItemName, "", l_strFilename);
+                        strSection = Global.IniFileControl.ContentReader(l_strLinkSection, ItemName, "", l_strFilename);
 
                         if (strSection != "")
                         {
-                            strSection = l_strPath;
+                            strSection = l_strLinkSection;
                         }
                     }
                 }

@@ -8,7 +8,7 @@ namespace BC_Set
 {
     public partial class MainWindow : Window
     {
-        private bool ReadControllerParameter(int NodeIdx, bool Is_Update, bool Is_DoScane, bool IsWriteData, ref bool UpdateTab, int TabSelectIdx)
+        private bool ReadControllerParameter(int NodeIdx, bool Is_Update, bool Is_DoScan, bool IsWriteData, ref bool UpdateTab, int TabSelectIdx)
         {
             string paramValue = "";
             bool isValid = false;
@@ -178,7 +178,7 @@ namespace BC_Set
                 Global.m_ControllerStatus[NodeIdx] = controlMode;
             }
 
-            if (Is_DoScane)
+            if (Is_DoScan)
             {
                 bool skipParameters = (TabSelectIdx == -1 && Global.m_ReadDataBufferList.Count > 1)
                     || (TabSelectIdx != -1 && NodeIdx != TabSelectIdx);
