@@ -1084,7 +1084,7 @@ namespace BC_Set
                                     Global.m_ParameterContentList[(i - 4)] = "1";
                                     l_sTempCellContent = Global.IniFileControl.ContentReader(l_SectionName, l_Keys[i], "", System.Environment.CurrentDirectory + "\\ControllerTable.ini");
                                     l_CellContent = l_sTempCellContent.Split(';');
-                                    //Force TestBuffer to 1.
+                                    //Force the read buffer to 1.
                                     Global.m_ReadDataBufferList[NodeIdx][Convert.ToInt32 (l_CellContent[0]) * 2 + 1] = 1;
                                 }
                                 else
@@ -1092,7 +1092,7 @@ namespace BC_Set
                                     Global.m_ParameterContentList[(i - 4)] = "0";
                                     l_sTempCellContent = Global.IniFileControl.ContentReader(l_SectionName, l_Keys[i], "", System.Environment.CurrentDirectory + "\\ControllerTable.ini");
                                     l_CellContent = l_sTempCellContent.Split(';');
-                                    //Force TestBuffer to 0.
+                                    //Force the read buffer to 0.
                                     Global.m_ReadDataBufferList[NodeIdx][Convert.ToInt32(l_CellContent[0]) * 2 + 1] = 0;
                                 }
                             }

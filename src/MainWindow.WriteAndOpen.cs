@@ -22,7 +22,7 @@ namespace BC_Set
             {
                 byte[] SetArray = new byte[10];
                 string[] StringarrayADDR = null;
-                string TestStr = "";
+                string SPMDStr = "";
                 bool status = true;
                 bool ResultFlag = false;
                 byte SerialProtocol = 0;
@@ -46,7 +46,7 @@ namespace BC_Set
                     if (!WriteValue(SectionModel, "PVMD", NodeIdx))
                         return false;
                     //先把 SPMD讀出來
-                    TestStr = GetTCParamValStr(Convert.ToInt32(ProgCode[0]), "SPMD", ref ResultFlag, true, Global.m_16BRegister[NodeIdx], NodeIdx);
+                    SPMDStr = GetTCParamValStr(Convert.ToInt32(ProgCode[0]), "SPMD", ref ResultFlag, true, Global.m_16BRegister[NodeIdx], NodeIdx);
 
                     if (!WriteValue(SectionModel, "IN1", NodeIdx))
                         return false;
@@ -58,7 +58,7 @@ namespace BC_Set
                         return false;
                     if (!WriteValue(SectionModel, "SP1H", NodeIdx))
                         return false;
-                    if (TestStr != "4")
+                    if (SPMDStr != "4")
                     {
                         if (!WriteValue(SectionModel, "SP1", NodeIdx))
                             return false;
