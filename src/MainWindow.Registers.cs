@@ -21,7 +21,6 @@ namespace BC_Set
             double RegistValue = 0.0;
             double RegistValue1 = 0.0;
             UInt32 RegistWord = 0;
-            Int16 RegistShort = 0;
             short Value = 0;
             short m_ModbusValue = 0;
             int m_ModbusValueInt = 0;
