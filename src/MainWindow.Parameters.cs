@@ -1082,16 +1082,12 @@ namespace BC_Set
                                     && l_Keys[i] == "DSP1")
                                 {
                                     Global.m_ParameterContentList[(i - 4)] = "1";
-                                    l_sTempCellContent = Global.IniFileControl.ContentReader(l_SectionName, l_Keys[i], "", System.Environment.CurrentDirectory + "\\ControllerTable.ini");
-                                    l_CellContent = l_sTempCellContent.Split(';');
                                     //Force the read buffer to 1.
                                     Global.m_ReadDataBufferList[NodeIdx][Convert.ToInt32 (l_CellContent[0]) * 2 + 1] = 1;
                                 }
                                 else
                                 {
                                     Global.m_ParameterContentList[(i - 4)] = "0";
-                                    l_sTempCellContent = Global.IniFileControl.ContentReader(l_SectionName, l_Keys[i], "", System.Environment.CurrentDirectory + "\\ControllerTable.ini");
-                                    l_CellContent = l_sTempCellContent.Split(';');
                                     //Force the read buffer to 0.
                                     Global.m_ReadDataBufferList[NodeIdx][Convert.ToInt32(l_CellContent[0]) * 2 + 1] = 0;
                                 }
