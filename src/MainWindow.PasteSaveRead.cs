@@ -441,13 +441,11 @@ namespace BC_Set
                                     if ((Model == "IA10") && (keysBuf[i] == "DSP1"))
                                     {
                                         Global.m_ParameterContentList[i - 4] = "1";
-                                        nodeBuf = Global.IniFileControl.ContentReader(Global.m_ModelNameList[NodeIdx], keysBuf[i], "", System.Environment.CurrentDirectory + "\\" + "ControllerTable.ini").Split(';');
                                         Global.m_ReadDataBufferList[NodeIdx][Convert.ToInt32(nodeBuf[0]) * 2 + 1] = 1;
                                     }
                                     else
                                     {
                                         Global.m_ParameterContentList[i - 4] = "0";
-                                        nodeBuf = Global.IniFileControl.ContentReader(Global.m_ModelNameList[NodeIdx], keysBuf[i], "", System.Environment.CurrentDirectory + "\\" + "ControllerTable.ini").Split(';');
                                         Global.m_ReadDataBufferList[NodeIdx][Convert.ToInt32(nodeBuf[0]) * 2 + 1] = 0;
                                     }
                                 }
