@@ -169,7 +169,7 @@ namespace BC_Set
             int iElmtsCopied = GetLocaleInfo(userLcid, LCTYPE.LOCALE_SDECIMAL, strSymbol, strSymbol.Capacity);
 
             if (iElmtsCopied == 0)
-                strSymbol[0] = '.';
+                strSymbol.Append('.');
 
             return strSymbol;
         }
@@ -681,6 +681,7 @@ namespace BC_Set
                     //use of Substring below removes terminating null for split
                     return local.Substring(0, local.Length - 1).Split('\0');
                 }
+                System.Runtime.InteropServices.Marshal.FreeCoTaskMem(pReturnedString);
                 return null;
             }
 
@@ -725,6 +726,7 @@ namespace BC_Set
 
             if (DLLfileStream.Length == 0)
             {
+                DLLfileStream.Close();
                 MessageBox.Show(BC_Set.Properties.Resources.YouShouldSetUpConfigureFirst, BC_Set.Properties.Resources.Information, MessageBoxButton.OK, MessageBoxImage.Information);
                 Configuration configure = new Configuration();
                 configure.ShowDialog();

@@ -699,6 +699,8 @@ namespace BC_Set
             }
             catch (Exception ex)
             {
+                Global.m_MessageWindow?.Close();
+                Global.m_MessageWindow = null;
                 MessageBox.Show(ex.Message, Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }

@@ -22,6 +22,7 @@ namespace BC_Set
 				return;
 			}
 			String[] ProgCode = Global.m_ProgCodeList[ControllerTab.SelectedIndex].ToString().Split(Global.m_DecimalSeparator.ToCharArray());
+			if (ProgCode.Length > 1 && ProgCode[1].Length == 1) ProgCode[1] += "0"; // firmware version in hundredths, as GetControllerModel reads it
 			double RegisterVal = 0;
 			if (VisualTreeHelper.GetChildrenCount(e.EditingElement as DependencyObject) > 0)
 			{

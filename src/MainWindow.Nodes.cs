@@ -155,6 +155,7 @@ namespace BC_Set
                 }
                 catch (Exception)
                 {
+                    Global.m_UseLocalParameter = false;
                     IsEnabled = true;
                     MsgWindow.Close();
                     MessageBox.Show(BC_Set.Properties.Resources.TheCommunicationContent___, BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Error);
@@ -204,6 +205,10 @@ namespace BC_Set
                     if (!GetTCParamVal(ModelType, "OFS1", ref RegisterVal, true, true, 0, NodeIdx))
                     {
                         MessageBox.Show(BC_Set.Properties.Resources.NoResponseFromDevice___, BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Error);
+                        // the node is not created: drop what GetControllerModel stored for it
+                        Global.m_NodeAddrList.RemoveAt(Global.m_NodeAddrList.Count - 1);
+                        Global.m_ProgCodeList.RemoveAt(Global.m_ProgCodeList.Count - 1);
+                        Global.m_ModelNameList.RemoveAt(Global.m_ModelNameList.Count - 1);
                         return false;
                     }
                     Global.m_16BRegister.Add((int)RegisterVal);
@@ -543,6 +548,7 @@ namespace BC_Set
                 if (ImageVer < 0) return ImageVer;
                 string[] sArr = ImageVer.ToString().Split(Global.m_DecimalSeparator.ToCharArray());
                 if (sArr.Length == 1) sArr = ImageVer.ToString().Split(',');
+                if (sArr.Length == 1) sArr = [sArr[0], "0"]; // a whole number: minor version 0
                 if (sArr[0] == "") return -2.0;
                 sModel = GetControllerTable("Model", sArr[0]);
                 if (sModel == "RSC" && Is_DRATAZO == "1") sModel += "_DRATAZO";
@@ -560,7 +566,7 @@ namespace BC_Set
                     MessageBox.Show(StrMsg[0] + sModel + StrMsg[1] + SupportVer + StrMsg[2], BC_Set.Properties.Resources.Information, MessageBoxButton.OK, MessageBoxImage.Asterisk);
                     return -3;
                 }
-                if (sModel == "RSC" && Convert.ToInt32(sArr[1]) >= 56)
+                if (sModel == "RSC" && FirmwareVer >= 56)
                 {
                     string[] StrMsg = BC_Set.Properties.Resources.PleaseUpdate___.Split('^');
                     MessageBox.Show(StrMsg[0] + sModel + StrMsg[1] + SupportVer + StrMsg[2], BC_Set.Properties.Resources.Information, MessageBoxButton.OK, MessageBoxImage.Asterisk);

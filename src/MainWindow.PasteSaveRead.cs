@@ -241,6 +241,7 @@ namespace BC_Set
             }
             catch (Exception ex)
             {
+                Global.m_UseLocalParameter = false;
                 MessageBox.Show(ex.Message, BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Error);
             }
 
@@ -370,6 +371,7 @@ namespace BC_Set
             }
             catch (Exception ex)
             {
+                Global.m_UseLocalParameter = false;
                 MessageBox.Show(ex.Message, BC_Set.Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Error);
                 return false;
             }

@@ -31,7 +31,7 @@ namespace BC_Set
                     }
                     else if (modelCode == -2)
                     {
-                        MessageBox.Show(Properties.Resources.Node + Global.m_NodeAddrList[ControllerTab.SelectedIndex].ToString() + ": " + Properties.Resources.TheConfigurationCorresponding___, Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Error);
+                        MessageBox.Show(Properties.Resources.Node + Global.m_NodeAddrList[NodeIdx].ToString() + ": " + Properties.Resources.TheConfigurationCorresponding___, Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Error);
                     }
                     return false;
                 }
@@ -44,6 +44,7 @@ namespace BC_Set
                     {
                         codeParts = modelCode.ToString().Split(',');
                     }
+                    if (codeParts.Length == 1) codeParts = [codeParts[0], "0"]; // a whole number: minor version 0
 
                     string newModelName = GetControllerTable("Model", codeParts[0]);
                     if (newModelName == "RSC" && Is_DRATAZO == "1")

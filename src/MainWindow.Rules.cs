@@ -100,6 +100,7 @@ namespace BC_Set
             if ((GetModelType == 6) || (GetModelType == 11) || (GetModelType == 12) || (GetModelType == 13))
             {
                 string[] ProgCode = Global.m_ProgCodeList[NodeIdx].ToString().Split(Global.m_DecimalSeparator.ToCharArray());
+                if (ProgCode.Length > 1 && ProgCode[1].Length == 1) ProgCode[1] += "0"; // firmware version in hundredths, as GetControllerModel reads it
                 if (Param == "OUT2")
                 {
                     if ((Convert.ToInt32(ProgCode[1]) < 30) || (Convert.ToInt32(ProgCode[1]) == 52))

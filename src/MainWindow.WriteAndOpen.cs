@@ -212,6 +212,7 @@ namespace BC_Set
                     int VersionIdx = Global.m_ProgCodeList[NodeIdx].ToString().LastIndexOf(Global.m_DecimalSeparator) + 1;
                     int VerLength = Global.m_ProgCodeList[NodeIdx].ToString().Length - Global.m_ProgCodeList[NodeIdx].ToString().LastIndexOf(Global.m_DecimalSeparator) - 1;
                     string strVer = ProgCodeStr.Substring(VersionIdx, VerLength);
+                    if (strVer.Length == 1) strVer += "0"; // firmware version in hundredths, as GetControllerModel reads it
 
                     if (Global.m_ModelNameList[NodeIdx] == "C82" || Global.m_ModelNameList[NodeIdx] == "C83" || Global.m_ModelNameList[NodeIdx] == "C72" || Global.m_ModelNameList[NodeIdx] == "C42")
                     {
@@ -536,6 +537,7 @@ namespace BC_Set
             }
             catch (Exception ec)
             {
+                Global.m_UseLocalParameter = false;
                 MessageBox.Show(ec.Message, Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Hand);
             }
         }
